@@ -1,0 +1,11 @@
+namespace NorreVio.App.Client.CascadingValueProviders;
+
+/// <summary>
+/// Copies the "personId" route value into PersonIdProvider.
+/// </summary>
+public class PersonIdRouteValueTracker() : RouteValueTracker("personId")
+{
+    [Inject] protected PersonIdProvider PersonProvider { get; set; }
+
+    protected override ValueProvider<Guid> ValueProvider => PersonProvider;
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace NorreVio.App.Client
+{
+    static class RouteDataExtensionMethods
+    {
+        /// <summary>
+        /// Returns Guid.Empty when routeData is null, the key is absent, or the stored value is not
+        /// a Guid, so callers cannot tell those cases apart.
+        /// </summary>
+        public static Guid TryGet(this Microsoft.AspNetCore.Components.RouteData routeData, string key)
+        {
+            Guid choice = Guid.Empty;
+            object? imageObject = null;
+            if (routeData?.RouteValues.TryGetValue(key, out imageObject) == true)
+                choice = (imageObject as Guid?) ?? Guid.Empty;
+            return choice;
+        }
+    }
+}

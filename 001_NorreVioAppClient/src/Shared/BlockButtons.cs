@@ -1,0 +1,53 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using NorreVio.Api.Contracts.Validation;
+
+namespace NorreVio.App.Client.Shared;
+
+/// <summary>
+/// Lays out three optional slots as equal Bootstrap columns that stack below the md breakpoint; an
+/// unset slot renders an empty column, keeping the others in place.
+/// </summary>
+public class BlockButtons : SafeComponentBase
+{
+    [Parameter, Optional]
+    public RenderFragment Left { get; set; }
+
+    [Parameter, Optional]
+    public RenderFragment Middle { get; set; }
+
+    [Parameter, Optional]
+    public RenderFragment Right { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    {
+        // Sequence numbers are fixed per source position; keep them unique and ascending when
+        // editing, or diffing between renders breaks.
+        __builder.OpenElement(0, "div");
+        __builder.AddAttribute(1, "class", "row my-3");
+        __builder.OpenElement(2, "div");
+        __builder.AddAttribute(3, "class", "col-md-4 mb-3");
+        __builder.OpenElement(4, "div");
+        __builder.AddAttribute(5, "class", "d-grid gap-2");
+        __builder.AddContent(6, Left);
+        __builder.CloseElement();
+        __builder.CloseElement();
+        __builder.AddMarkupContent(7, "\n    ");
+        __builder.OpenElement(8, "div");
+        __builder.AddAttribute(9, "class", "col-md-4 mb-3");
+        __builder.OpenElement(10, "div");
+        __builder.AddAttribute(11, "class", "d-grid gap-2");
+        __builder.AddContent(12, Middle);
+        __builder.CloseElement();
+        __builder.CloseElement();
+        __builder.AddMarkupContent(13, "\n    ");
+        __builder.OpenElement(14, "div");
+        __builder.AddAttribute(15, "class", "col-md-4 mb-3");
+        __builder.OpenElement(16, "div");
+        __builder.AddAttribute(17, "class", "d-grid gap-2");
+        __builder.AddContent(18, Right);
+        __builder.CloseElement();
+        __builder.CloseElement();
+        __builder.CloseElement();
+    }
+}

@@ -1,0 +1,15 @@
+namespace NorreVio.Api.Contracts.Person.TermsOfService;
+
+/// <summary>
+/// Carries no fields; the acting person is not named in the route or body.
+/// </summary>
+public class AcceptTermsOfServiceCommandV1 :
+    ICommand<AcceptTermsOfServiceCommandV1, AcceptTermsOfServiceResponseV1>
+{
+    public new const string RouteTemplate = "api/person/terms-of-service/v1";
+    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+
+    public AcceptTermsOfServiceCommandV1()
+    {
+    }
+}

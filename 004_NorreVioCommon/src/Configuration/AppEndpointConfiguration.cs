@@ -1,0 +1,12 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace NorreVio.Common.Configuration;
+
+/// <summary>
+/// Endpoint is required, so validation rejects settings without it.
+/// </summary>
+public class AppEndpointConfiguration
+{
+    [Required]
+    public Uri Endpoint { get; set; } = default!;
+}

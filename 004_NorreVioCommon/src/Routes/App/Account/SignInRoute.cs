@@ -1,0 +1,12 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace NorreVio.Common.Routes.App.Account;
+
+/// <summary>
+/// Route to the account sign-in page.
+/// </summary>
+public class SignInRoute : RazorRoute
+{
+	[SuppressMessage("Naming", "CA1727: Use PascalCasing", Justification = "This casing is required by Razor.")]
+	public const string Template = "/account/sign-in";
+}

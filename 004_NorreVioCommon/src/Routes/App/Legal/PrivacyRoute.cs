@@ -1,0 +1,12 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace NorreVio.Common.Routes.App.Legal;
+
+/// <summary>
+/// Route to the privacy legal page.
+/// </summary>
+public class PrivacyRoute : RazorRoute
+{
+	[SuppressMessage("Naming", "CA1727: Use PascalCasing", Justification = "This casing is required by Razor.")]
+	public const string Template = "/legal/privacy";
+}

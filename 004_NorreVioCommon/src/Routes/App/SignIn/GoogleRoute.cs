@@ -1,0 +1,12 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace NorreVio.Common.Routes.App.SignIn;
+
+/// <summary>
+/// Path that starts the Google sign-in flow.
+/// </summary>
+public class GoogleRoute : RazorRoute
+{
+	[SuppressMessage("Naming", "CA1727: Use PascalCasing", Justification = "This casing is required by Razor.")]
+	public const string Template = "/sign-in/google";
+}

@@ -1,0 +1,12 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace NorreVio.Common.Routes.App.SignIn;
+
+/// <summary>
+/// Callback path for username and password sign-in; it takes no parameters.
+/// </summary>
+public class UsernamePasswordRoute : RazorRoute
+{
+	[SuppressMessage("Naming", "CA1727: Use PascalCasing", Justification = "This casing is required by Razor.")]
+	public const string Template = "/sign-in/callback/username-password";
+}

@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+using NodaTime;
+using NodaTime.Serialization.JsonNet;
+
+namespace NorreVio.Common.Serialization;
+
+public class SignalRSerializerSettings : JsonSerializerSettings
+{
+    public SignalRSerializerSettings()
+    {
+        ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor;
+        TypeNameHandling = TypeNameHandling.Auto;
+        this.ConfigureForNodaTime(DateTimeZoneProviders.Tzdb);
+    }
+}
