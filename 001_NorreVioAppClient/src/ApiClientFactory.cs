@@ -8,7 +8,6 @@ using Serilog;
 using NorreVio.Api.Client;
 using NorreVio.App.Client.Configuration;
 using NorreVio.App.Client.Infrastructure.Authentication;
-using NorreVio.App.Client.Shared.Busy;
 using NorreVio.Common;
 
 namespace NorreVio.App.Client;

@@ -9,7 +9,6 @@ global using Microsoft.JSInterop;
 global using NorreVio.App.Client;
 global using NorreVio.App.Client.Pages;
 global using NorreVio.App.Client.Shared;
-global using NorreVio.App.Client.Shared.ShareDialog;
 global using Microsoft.AspNetCore.Components;
 global using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 global using NorreVio.Api.Client;

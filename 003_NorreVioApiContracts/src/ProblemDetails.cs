@@ -12,6 +12,17 @@ public class ProblemDetails
     {
     }
 
+    public ProblemDetails(string type, string title, int? status, string detail, string instance,
+        IDictionary<string, object> extensions)
+    {
+        Type = type;
+        Title = title;
+        Status = status;
+        Detail = detail;
+        Instance = instance;
+        Extensions = extensions;
+    }
+
     [Required]
     public string Type { get; set; }
 

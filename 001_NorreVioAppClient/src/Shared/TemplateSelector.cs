@@ -13,7 +13,6 @@ using NorreVio.App.Client.Services;
 using NorreVio.App.Client.Services.Templates;
 using NorreVio.Common.Routes.Client.Pages;
 using NorreVio.Common.Routes.Client.Pages.Templates;
-using NorreVio.Common.Routes.Templates;
 
 namespace NorreVio.App.Client.Shared;
 

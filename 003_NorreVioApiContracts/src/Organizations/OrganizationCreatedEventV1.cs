@@ -1,4 +1,5 @@
 using NorreVio.Api.Contracts.Validation;
+using Newtonsoft.Json;
 
 namespace NorreVio.Api.Contracts.Organizations;
 

@@ -1,4 +1,3 @@
-using NorreVio.Api.Contracts.Enums;
 
 // ReSharper disable InconsistentNaming
 

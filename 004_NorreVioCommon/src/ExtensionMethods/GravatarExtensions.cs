@@ -10,7 +10,7 @@ public static class GravatarExtensions
     /// Builds an avatar link from the hash of the trimmed, lower-cased address. Size must be from
     /// 16 to 1024 inclusive.
     /// </summary>
-    public static Uri GravatarUrl(this string emailAddress, int size)
+    public static Uri GravatarUrl(this string emailAddress, int size = 80)
     {
         if (emailAddress == null)
         {

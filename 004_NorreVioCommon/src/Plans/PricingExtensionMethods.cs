@@ -24,10 +24,9 @@ public static class PricingExtensionMethods
             case FlatRateBillingSchemeDto flatRate:
                 return flatRate.AmountPerMonth;
             case TieredBillingSchemeDto tieredRate:
-                // Uses the flat amount of the tier with the lowest UpTo; a null UpTo sorts first
-                // under OrderBy. With no tiers, or a null flat amount on that tier, the result is
-                // 0.
-                return tieredRate.Tiers.OrderBy(t => t.UpTo).Select(t => t.FlatAmount).FirstOrDefault() ??
+                // Uses the flat amount of the tier with the lowest UpTo; the unbounded (null) tier
+                // sorts last. With no tiers, or a null flat amount on that tier, the result is 0.
+                return tieredRate.Tiers.OrderBy(t => t.UpTo ?? long.MaxValue).Select(t => t.FlatAmount).FirstOrDefault() ??
                        0;
             default:
                 return long.MaxValue;

@@ -1,3 +1,4 @@
+using System.Diagnostics.CodeAnalysis;
 using NullGuard;
 using NorreVio.Api.Contracts.Organizations.FieldDefaults;
 
@@ -18,19 +19,19 @@ public static class FieldDefaultsResolver
 		foreach (var fieldDefault in fieldDefaults)
 		{
 			if (!IsOverridable(fieldDefault.Key)) continue;
-			// A blank value is ignored for Force and Fallback so it can never wipe a member value;
-			// only Remove clears a field.
-			if (fieldDefault.Mode != FieldDefaultMode.Remove && string.IsNullOrWhiteSpace(fieldDefault.Value)) continue;
+			// A blank value is ignored for Enforce and Default so it can never wipe a member value;
+			// only Disabled clears a field.
+			if (fieldDefault.Mode != FieldDefaultMode.Disabled && string.IsNullOrWhiteSpace(fieldDefault.Value)) continue;
 
 			switch (fieldDefault.Mode)
 			{
-				case FieldDefaultMode.Remove:
+				case FieldDefaultMode.Disabled:
 					resolved[fieldDefault.Key] = string.Empty;
 					break;
-				case FieldDefaultMode.Force:
+				case FieldDefaultMode.Enforce:
 					resolved[fieldDefault.Key] = fieldDefault.Value ?? string.Empty;
 					break;
-				case FieldDefaultMode.Fallback:
+				case FieldDefaultMode.Default:
 					// A member value made only of whitespace counts as missing and is replaced by
 					// the default.
 					var hasMemberValue = resolved.TryGetValue(fieldDefault.Key, out var memberValue)

@@ -1,3 +1,4 @@
+using System.Diagnostics.CodeAnalysis;
 using System;
 using Serilog;
 using System.Collections.Generic;
@@ -59,13 +60,15 @@ public class SignatureHtmlGenerator : ISignatureHtmlGenerator
 
 			fillables.Add(_appBaseUrlVariableName, _appBaseUrl);
 
-			// Each field is exposed both bare and under page.signature., so templates written for
-			// either form render; a field named AppBaseUrl makes Add throw, producing the error
-			// page.
+			// Each field is exposed both bare and under page.signature (nested, as Liquid reads
+			// dotted names), so templates written for either form render; a field named
+			// AppBaseUrl makes Add throw, producing the error page.
+			var signature = new Hash();
+			fillables.Add("page", new Hash { { "signature", signature } });
 			foreach (var (field, value) in fields)
 			{
 				fillables.Add(field, value);
-				fillables.Add($"page.signature.{field}", value);
+				signature.Add(field, value);
 			}
 
 			result = template.Render(fillables);

@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using Api.Contracts.Validation;
 using Blazored.Modal;
 using Blazored.Modal.Services;
-using BlazorComponents;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
