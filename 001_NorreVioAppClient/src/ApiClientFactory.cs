@@ -8,6 +8,7 @@ using Serilog;
 using NorreVio.Api.Client;
 using NorreVio.App.Client.Configuration;
 using NorreVio.App.Client.Infrastructure.Authentication;
+using static NorreVio.App.Client.Shared.Busy;
 using NorreVio.Common;
 
 namespace NorreVio.App.Client;

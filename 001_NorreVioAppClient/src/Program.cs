@@ -28,6 +28,7 @@ using NorreVio.Common;
 using NorreVio.Common.Configuration;
 using NorreVio.Common.ExtensionMethods;
 using NorreVio.Common.SignatureHtmlGeneration;
+using PageTitle = NorreVio.App.Client.Services.PageTitle;
 
 namespace NorreVio.App.Client;
 

@@ -19,12 +19,9 @@ namespace NorreVio.App.Client;
 
 /// <summary>
 /// Global usings above apply to every file in the assembly, so adding or removing one changes name
-/// resolution everywhere, not just here.
+/// resolution everywhere, not just here. _Imports.razor beside it holds the usings that Razor needs
+/// to find components, and the placeholder member.
 /// </summary>
-public class _Imports
+public partial class _Imports
 {   
-    /// <summary>
-    /// Empty and never called within this class; it exists only as a placeholder member.
-    /// </summary>
-    protected void Execute() { }
 }

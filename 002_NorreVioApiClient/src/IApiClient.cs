@@ -5,12 +5,12 @@ using System.Net.Http.Headers;
 
 public interface IApiClient
 {
-    Task<TResponse> Do<TCommand, TResponse>(ICommand<TCommand, TResponse> command, CancellationToken cancellationToken)
+    Task<TResponse> Do<TCommand, TResponse>(ICommand<TCommand, TResponse> command, CancellationToken cancellationToken = default)
         where TCommand : ICommand<TCommand, TResponse>
         where TResponse : IResponse;
 
     Task<TResponse> Request<TRequest, TResponse>(IRequest<TRequest, TResponse> request,
-        CancellationToken cancellationToken)
+        CancellationToken cancellationToken = default)
         where TRequest : IRequest<TRequest, TResponse>
         where TResponse : IResponse;
 

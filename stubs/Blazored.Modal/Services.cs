@@ -15,23 +15,6 @@ public interface IModalReference
     Task<ModalResult> Result { get; }
 }
 
-public class ModalResult
-{
-    private ModalResult(object? data, bool cancelled)
-    {
-        Data = data;
-        Cancelled = cancelled;
-    }
-
-    public object? Data { get; }
-
-    public bool Cancelled { get; }
-
-    public static ModalResult Ok(object? data) => new(data, false);
-
-    public static ModalResult Cancel() => new(null, true);
-}
-
 internal sealed class ModalReference : IModalReference
 {
     private readonly TaskCompletionSource<ModalResult> _result = new(TaskCreationOptions.RunContinuationsAsynchronously);

@@ -144,7 +144,7 @@ namespace NorreVio.App.Client.Pages
             .FirstOrDefault(m => m.PersonId == PersonId)?.Role;
 
         private bool NeedsTermsAcceptance(OrganizationReadDto organization) =>
-            RoleIn(organization) == OrganizationMembershipRole.Owner
+            RoleIn(organization) == OrganizationMembershipRole.Administrator
             && !OrganizationTermsOfServiceGateLogic.HasAcceptedCurrentTerms(organization);
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace NorreVio.App.Client.Pages
                     builder.AddAttribute(19, "class", "text-decoration-none");
                     // Opens the organisation's template editor pre-filtered to this template's
                     // name.
-                    builder.AddAttribute(20, "href", new EditRoute(CurrentOrganization.Id) { Search = template.Name }.RelativeUri);
+                    builder.AddAttribute(20, "href", new NorreVio.Common.Routes.Client.Pages.Organizations.OrganizationTemplate.EditRoute(CurrentOrganization.Id) { Search = template.Name }.RelativeUri);
                     builder.OpenComponent<SignaturePreview>(21);
                     builder.AddComponentParameter(22, "TemplateHtml", template.Html);
                     builder.AddComponentParameter(23, "Fields", DummySignatureFields.Fields);
@@ -319,13 +319,13 @@ namespace NorreVio.App.Client.Pages
 
                 builder.OpenElement(57, "a");
                 builder.AddAttribute(58, "class", "ms-3");
-                builder.AddAttribute(59, "href", new MemberListRoute(organization.Id, MemberListRoute.ViewModes.Signatures).RelativeUri);
+                builder.AddAttribute(59, "href", new MemberListRoute(organization.Id, MemberListRoute.ViewModes.Tile).RelativeUri);
                 builder.AddContent(60, "Signatures");
                 builder.CloseElement();
                 builder.AddMarkupContent(61, "\n");
                 builder.OpenElement(62, "a");
                 builder.AddAttribute(63, "class", "ms-3");
-                builder.AddAttribute(64, "href", new MemberListRoute(organization.Id, MemberListRoute.ViewModes.Members).RelativeUri);
+                builder.AddAttribute(64, "href", new MemberListRoute(organization.Id, MemberListRoute.ViewModes.List).RelativeUri);
                 builder.AddContent(65, "Members");
                 builder.CloseElement();
 

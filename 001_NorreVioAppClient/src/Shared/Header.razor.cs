@@ -19,6 +19,8 @@ using OrganizationMemberListRoute = NorreVio.Common.Routes.Client.Pages.Organiza
 using ProfileDetailsRoute = NorreVio.Common.Routes.Client.Pages.Profile.DetailsRoute;
 using SignatureListRoute = NorreVio.Common.Routes.Client.Pages.Signatures.ListRoute;
 
+using PageTitle = NorreVio.App.Client.Services.PageTitle;
+
 namespace NorreVio.App.Client.Shared;
 
 /// <summary>
@@ -85,13 +87,13 @@ public class Header : SafeComponentBase
 
     /// <summary>
     /// Organizations where the signed-in person holds a membership with any role other than
-    /// Volunteer; a Volunteer-only membership hides the organization from the menu.
+    /// Disabled; a disabled membership hides the organization from the menu.
     /// </summary>
     private IReadOnlyCollection<OrganizationReadDto> ActiveMemberOrganizations =>
         OrganizationsStateStore.Organizations
             .Where(o => OrganizationsStateStore
                 .MembershipsFor(o.Id)
-                .Any(m => m.PersonId == PersonId && m.Role != OrganizationMembershipRole.Volunteer))
+                .Any(m => m.PersonId == PersonId && m.Role != OrganizationMembershipRole.Disabled))
             .ToArray();
 
     /// <summary>
@@ -347,7 +349,7 @@ public class Header : SafeComponentBase
                 menuBuilder.AddComponentParameter(77, "ActiveClass", "");
                 menuBuilder.AddComponentParameter(78, "class", "dropdown-item");
                 menuBuilder.AddComponentParameter(79, "href",
-                    new OrganizationMemberListRoute(PersonalOrganization.Id, OrganizationMemberListRoute.ViewModes.Members).RelativeUri);
+                    new OrganizationMemberListRoute(PersonalOrganization.Id, OrganizationMemberListRoute.ViewModes.List).RelativeUri);
                 menuBuilder.AddAttribute(80, "ChildContent", (RenderFragment)(nameBuilder =>
                     nameBuilder.AddContent(81, PersonalOrganization.Name)));
                 menuBuilder.CloseComponent();
@@ -362,7 +364,7 @@ public class Header : SafeComponentBase
                 menuBuilder.AddComponentParameter(84, "ActiveClass", "");
                 menuBuilder.AddComponentParameter(85, "class", "dropdown-item");
                 menuBuilder.AddComponentParameter(86, "href",
-                    new OrganizationMemberListRoute(organization.Id, OrganizationMemberListRoute.ViewModes.Members).RelativeUri);
+                    new OrganizationMemberListRoute(organization.Id, OrganizationMemberListRoute.ViewModes.List).RelativeUri);
                 menuBuilder.AddAttribute(87, "ChildContent", (RenderFragment)(nameBuilder =>
                     nameBuilder.AddContent(88, organization.Name)));
                 menuBuilder.CloseComponent();

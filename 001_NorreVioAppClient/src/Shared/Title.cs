@@ -4,6 +4,8 @@ using NorreVio.App.Client.Pages;
 using NorreVio.App.Client.Services;
 using System.ComponentModel.DataAnnotations;
 
+using PageTitle = NorreVio.App.Client.Services.PageTitle;
+
 namespace NorreVio.App.Client.Shared;
 
 /// <summary>

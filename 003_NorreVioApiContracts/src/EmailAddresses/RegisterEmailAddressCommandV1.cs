@@ -20,7 +20,7 @@ public class RegisterEmailAddressCommandV1 : ICommand<RegisterEmailAddressComman
     }
 
     // required for serialisation
-    protected RegisterEmailAddressCommandV1()
+    public RegisterEmailAddressCommandV1()
     {
     }
 

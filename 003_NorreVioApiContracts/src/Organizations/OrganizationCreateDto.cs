@@ -8,7 +8,7 @@ namespace NorreVio.Api.Contracts.Organizations;
 /// </summary>
 public class OrganizationCreateDto
 {
-    protected OrganizationCreateDto()
+    public OrganizationCreateDto()
     {
     }
 

@@ -15,6 +15,16 @@ public class OrganizationReadDto : OrganizationUpdateDto
     {
     }
 
+    protected OrganizationReadDto(Guid id, string name, Guid billingContactId, string emailAddress,
+        Guid defaultTemplateId, SubscriptionDto[] activeSubscriptions, DomainNameDto[] domainNames)
+        : base(id, name, billingContactId)
+    {
+        EmailAddress = emailAddress;
+        DefaultTemplateId = defaultTemplateId;
+        ActiveSubscriptions = activeSubscriptions;
+        DomainNames = domainNames;
+    }
+
     [Required]
     [NotDefault]
     public Guid DefaultTemplateId { get; set; }

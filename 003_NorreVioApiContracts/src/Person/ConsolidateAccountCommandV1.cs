@@ -9,7 +9,7 @@ public class ConsolidateAccountCommandV1 : ICommand<ConsolidateAccountCommandV1,
 {
     public const string RouteTemplate = "api/person/consolidate-account/v1";
 
-    protected ConsolidateAccountCommandV1()
+    public ConsolidateAccountCommandV1()
     {
     }
 

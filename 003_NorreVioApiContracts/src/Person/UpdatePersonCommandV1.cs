@@ -14,7 +14,7 @@ public class UpdatePersonCommandV1 :
     public new const string RouteTemplate = "api/person/{personId}/update/v1";
     public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
-    protected UpdatePersonCommandV1() { } // serialization only
+    public UpdatePersonCommandV1() { }
 
     public UpdatePersonCommandV1(PersonUpdateDto person)
     {

@@ -1,3 +1,6 @@
+using NorreVio.Api.Contracts.Authentication;
+using NorreVio.Common.Routes.Client.Pages;
+
 namespace NorreVio.App.Client.Infrastructure.Authentication;
 
 /// <summary>
@@ -89,7 +92,7 @@ public class NorreVioAuthenticationStateProvider : AuthenticationStateProvider
         }
     }
 
-    public async Task SignOut(CancellationToken cancellationToken)
+    public async Task SignOut(CancellationToken cancellationToken = default)
     {
         _logger.Verbose("Signing out.");
 

@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using NorreVio.Common.ExtensionMethods;
 
 namespace NorreVio.App.Client.Infrastructure.Forms;
@@ -19,14 +20,14 @@ public abstract class WrappedEditModel
         _wrappedObject = wrappedObject;
     }
 
-    protected T? Get<T>(string propertyName)
+    protected T? Get<T>([CallerMemberName] string propertyName = "")
     {
         // The property is looked up by name at run time; a wrong name fails AssertNotNull instead
         // of failing at compile time.
         return (T?)_wrappedObject.GetType().GetProperty(propertyName).AssertNotNull().GetValue(_wrappedObject);
     }
 
-    protected void Set<T>(string propertyName, T? value)
+    protected void Set<T>(T? value, [CallerMemberName] string propertyName = "")
     {
         _wrappedObject.GetType().GetProperty(propertyName).AssertNotNull().SetValue(_wrappedObject, value);
     }

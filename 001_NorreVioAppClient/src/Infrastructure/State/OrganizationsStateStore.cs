@@ -267,7 +267,7 @@ public class OrganizationsStateStore
     /// Unlike the Bump methods this always asks the server, and skips the gate and the
     /// already-fetched check.
     /// </summary>
-    public async Task Refresh(Guid organizationId, CancellationToken cancellationToken)
+    public async Task Refresh(Guid organizationId, CancellationToken cancellationToken = default)
     {
         var response = await _apiClient.Request(
             new FetchOrganizationRequestV1(organizationId),

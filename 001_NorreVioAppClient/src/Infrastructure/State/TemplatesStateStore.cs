@@ -220,7 +220,7 @@ public class TemplatesStateStore : StateStoreBase,
         var organizationId = _personStateStore.Person(personId)?.PersonalOrganizationId;
         // Both a missing person and an empty id mean "no personal organization", so callers fetch
         // nothing.
-        return organizationId is null or Guid.Empty ? null : organizationId;
+        return organizationId is null || organizationId == Guid.Empty ? null : organizationId;
     }
 
     public void BumpOrganization(Guid organizationId)

@@ -11,7 +11,7 @@ public static class OrganizationTermsOfServiceGateLogic
   /// <summary>
   /// Returns true when the gate should redirect the user to the per-org accept-terms
   /// page. Returns false when the org has accepted the current Terms of Service
-  /// version, when <paramref name="role"/> is not <see cref="OrganizationMembershipRole.Admin"/>,
+  /// version, when <paramref name="role"/> is not <see cref="OrganizationMembershipRole.Administrator"/>,
   /// when the route is exempt, or when any required state is not yet known.
   /// </summary>
   public static bool ShouldRedirectToAcceptTerms(
@@ -23,7 +23,7 @@ public static class OrganizationTermsOfServiceGateLogic
     // While the organization id or organization is not yet known, no redirect happens.
     if (organizationId == Guid.Empty || organization is null) return false;
     // Only admins are sent to accept terms for the organization; other roles pass.
-    if (role != OrganizationMembershipRole.Admin) return false;
+    if (role != OrganizationMembershipRole.Administrator) return false;
     if (HasAcceptedCurrentTerms(organization)) return false;
     if (IsExempt(organizationId, relativePath)) return false;
     return true;

@@ -75,7 +75,7 @@ public class Create : ComponentWithModel<OrganizationCreateModel>
             
             // This goes to the member list in BulkAdd mode for the id the server returned, so the
             // creator can add members straight away.
-            NavigationManager.NavigateTo(new ListRoute(response.Id, ListRoute.ViewModes.BulkAdd).RelativeUri.ToString());
+            NavigationManager.NavigateTo(new ListRoute(response.Id, ListRoute.ViewModes.List).RelativeUri.ToString());
         }
         catch (Exception ex)
         {

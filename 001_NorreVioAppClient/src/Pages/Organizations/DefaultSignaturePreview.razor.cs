@@ -58,13 +58,13 @@ public class DefaultSignaturePreview : SafeComponentBase
         // reach it.
         DoNowThen
             .UndoOnDispose(
-                doNow: () => OrganizationProvider.ValueChanged += OnOrganizationChanged,
-                thenUndo: () => OrganizationProvider.ValueChanged -= OnOrganizationChanged);
+                () => OrganizationProvider.ValueChanged += OnOrganizationChanged,
+                () => OrganizationProvider.ValueChanged -= OnOrganizationChanged);
 
         DoNowThen
             .UndoOnDispose(
-                doNow: () => TemplatesStateStore.CustomTemplateChanged += OnCustomTemplateChanged,
-                thenUndo: () => TemplatesStateStore.CustomTemplateChanged -= OnCustomTemplateChanged);
+                () => TemplatesStateStore.CustomTemplateChanged += OnCustomTemplateChanged,
+                () => TemplatesStateStore.CustomTemplateChanged -= OnCustomTemplateChanged);
     }
     
     /// <summary>

@@ -100,7 +100,7 @@ public partial class Edit : SafeComponentBase
         await ApiClient.Do<UpdateOrganizationCommandV1, UpdateOrganizationResponseV1>(command, ct);
 
         // Navigation happens only after the update call completes.
-        NavigationManager.NavigateTo(new ListRoute(OrganizationId, ListRoute.ViewModes.Card).RelativeUri.ToString());
+        NavigationManager.NavigateTo(new ListRoute(OrganizationId, ListRoute.ViewModes.Tile).RelativeUri.ToString());
     }
 
     private void OnOrganizationChanged(OrganizationReadDto organization)

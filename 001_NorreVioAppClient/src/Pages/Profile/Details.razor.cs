@@ -48,8 +48,8 @@ public class Details : SafeComponentBase
         // Subscribing through UndoOnDispose ties the handler's lifetime to the component, so a
         // disposed page is not kept alive or re-rendered by the store's event.
         DoNowThen.UndoOnDispose(
-            act: () => { LoggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged; },
-            undoAct: () => { LoggedInPersonStateStore.LoggedInPersonChanged -= OnLoggedInPersonChanged; }
+            () => { LoggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged; },
+            () => { LoggedInPersonStateStore.LoggedInPersonChanged -= OnLoggedInPersonChanged; }
         );
 
         // Runs after subscribing, so a change raised in between still reaches the edit model.

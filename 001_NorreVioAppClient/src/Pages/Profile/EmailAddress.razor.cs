@@ -51,8 +51,8 @@ public class EmailAddress : SafeComponentBase
         base.OnInitialized();
 
         DoNowThen.UndoOnDispose(
-            act: () => { LoggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged; },
-            undoAct: () => { LoggedInPersonStateStore.LoggedInPersonChanged -= OnLoggedInPersonChanged; }
+            () => { LoggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged; },
+            () => { LoggedInPersonStateStore.LoggedInPersonChanged -= OnLoggedInPersonChanged; }
         );
     }
 

@@ -265,9 +265,9 @@ public partial class SignatureEditor : SafeComponentBase
     {
         FieldGroup.Name => "Name",
         FieldGroup.Role => "Role",
-        FieldGroup.ContactDetails => "Contact details",
+        FieldGroup.Contact => "Contact details",
         FieldGroup.Branding => "Branding",
-        FieldGroup.SocialNetworks => "Social networks",
+        FieldGroup.Social => "Social networks",
         FieldGroup.Footer => "Footer",
         _ => "Other",
     };
@@ -344,7 +344,7 @@ public partial class SignatureEditor : SafeComponentBase
                 AutoCorrect.On,
                 AutoCapitalize.Off,
                 SpellCheck.True,
-                FieldGroup.Custom))
+                FieldGroup.Other))
             .ToArray();
     }
 

@@ -52,7 +52,7 @@ public static class TemplateOrdering
 
         // Open windows yield null even when the template is available, so callers only flag the
         // unusual case.
-        if (windowStatus == TemplateWindowStatus.Open)
+        if (windowStatus == TemplateWindowStatus.Current)
         {
             return null;
         }

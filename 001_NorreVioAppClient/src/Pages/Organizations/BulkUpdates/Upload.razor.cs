@@ -108,6 +108,6 @@ public partial class Upload : SafeComponentBase
     await ApiClient.Do(command, cancellationToken);
     Logger.Information("Bulk update completed.");
     // After a successful update the page moves to the member list in review mode.
-    NavigationManager.NavigateTo(new ListRoute(OrganizationId, ListRoute.ViewModes.Review).RelativeUri.ToString());
+    NavigationManager.NavigateTo(new ListRoute(OrganizationId, ListRoute.ViewModes.Tile).RelativeUri.ToString());
   }
 }

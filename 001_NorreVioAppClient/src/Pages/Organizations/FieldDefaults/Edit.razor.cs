@@ -126,7 +126,7 @@ public partial class Edit: SafeComponentBase
         row.Mode = mode;
         // A disabled field always carries an empty value, which matches the disabled input and the
         // empty string sent on save.
-        if (mode == FieldDefaultMode.None)
+        if (mode == FieldDefaultMode.Disabled)
         {
             row.Value = string.Empty;
         }
@@ -141,11 +141,11 @@ public partial class Edit: SafeComponentBase
             // row left blank is omitted, which is how a field goes back to the member's own value.
             // Ordering by key keeps the payload order stable.
             var defaults = Rows
-                .Where(kvp => kvp.Value.Mode == FieldDefaultMode.None || !string.IsNullOrWhiteSpace(kvp.Value.Value))
+                .Where(kvp => kvp.Value.Mode == FieldDefaultMode.Disabled || !string.IsNullOrWhiteSpace(kvp.Value.Value))
                 .OrderBy(kvp => kvp.Key)
                 .Select(kvp => new FieldDefaultDto(
                     kvp.Key,
-                    kvp.Value.Mode == FieldDefaultMode.None ? string.Empty : kvp.Value.Value.Trim(),
+                    kvp.Value.Mode == FieldDefaultMode.Disabled ? string.Empty : kvp.Value.Value.Trim(),
                     kvp.Value.Mode))
                 .ToArray();
 

@@ -41,8 +41,8 @@ public class ProfileLayout : SafeLayoutComponentBase
         // the store's event and never re-renders.
         DoNowThen
             .UndoOnDispose(
-                doNow: () => LoggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged,
-                thenUndo: () => LoggedInPersonStateStore.LoggedInPersonChanged -= OnLoggedInPersonChanged);
+                () => LoggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged,
+                () => LoggedInPersonStateStore.LoggedInPersonChanged -= OnLoggedInPersonChanged);
     }
     
     /// <summary>

@@ -34,10 +34,10 @@ public partial class Invite
     public Model EditModel { get; } = new();
 
     /// <summary>
-    /// Owner is left out, so an invitation can only offer the other roles.
+    /// Administrator is left out, so an invitation can only offer the other roles.
     /// </summary>
     public IReadOnlyCollection< OrganizationMembershipRole > Roles => Enum.GetValues< OrganizationMembershipRole >()
-        .Where( v => v != OrganizationMembershipRole.Owner )
+        .Where( v => v != OrganizationMembershipRole.Administrator )
         .ToArray();
 
     public class Model

@@ -32,7 +32,7 @@ public partial class Invite : SafeComponentBase
             var createCommand = new InviteMemberCommandV1( OrganizationId, EditModel.EmailAddress, EditModel.Role );
 
             // The result is discarded. Success here only means the call did not throw.
-            _ = await ApiClient.Do( createCommand );
+            await ApiClient.Do( createCommand );
 
             // The alert and the navigation run only if the call did not throw.
             AlertCollection.Notify( Severity.Information, "Invitation sent to " + EditModel.EmailAddress );
