@@ -43,7 +43,7 @@ public class LoggedInPersonStateStore : StateStoreBase
         // rather than guessing an id.
         var userIdClaim = authState.User.Claims.Single(c =>
             c.Type ==
-            "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/sid");
+            ClaimTypes.Sid);
         var userId = userIdClaim.Value;
         // Guid.Parse throws when the claim value is not a GUID.
         LoggedInPersonId = Guid.Parse(userId);
