@@ -21,6 +21,8 @@ builder.Logging.AddFilter("Microsoft.AspNetCore.DataProtection", LogLevel.Error)
 
 var handlers = new Handlers();
 AccountHandlers.Register(handlers);
+SignatureHandlers.Register(handlers);
+TemplateHandlers.Register(handlers);
 
 builder.Services.AddSingleton<Tokens>();
 builder.Services.AddSingleton<State>();
