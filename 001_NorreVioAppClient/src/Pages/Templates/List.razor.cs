@@ -49,7 +49,7 @@ public partial class List : SafeComponentBase
     {
         // Stock templates and custom templates owned by someone else are never editable or
         // deletable here.
-        if (template is CustomTemplateDto custom && custom.OwnerId == Person.PersonId) return true;
+        if (template is CustomTemplateDto custom && custom.OwnerId == Person.PersonalOrganizationId) return true;
         else return false;
     }
 
