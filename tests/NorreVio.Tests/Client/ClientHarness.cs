@@ -1,0 +1,199 @@
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using Blazored.LocalStorage;
+using Blazored.Modal;
+using Bunit;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using NodaTime;
+using NorreVio.Api.Client;
+using NorreVio.Api.Contracts;
+using NorreVio.Api.Contracts.Organizations;
+using NorreVio.Api.Contracts.Organizations.Members;
+using NorreVio.Api.Contracts.Organizations.Templates;
+using NorreVio.Api.Contracts.Person;
+using NorreVio.Api.Contracts.Person.Invitations;
+using NorreVio.Api.Contracts.Person.Organizations;
+using NorreVio.Api.Contracts.Person.Signatures;
+using NorreVio.Api.Contracts.Plans;
+using NorreVio.Api.Contracts.Templates;
+using NorreVio.App.Client;
+using NorreVio.App.Client.Configuration;
+using NorreVio.App.Client.Infrastructure.Authentication;
+using NorreVio.App.Client.Infrastructure.Cookies;
+using NorreVio.App.Client.Infrastructure.Logging;
+using NorreVio.App.Client.Infrastructure.Messaging;
+using NorreVio.App.Client.Infrastructure.State;
+using NorreVio.App.Client.ServiceProviderModules;
+using NorreVio.App.Client.Services;
+using NorreVio.App.Client.Services.CsvConversion;
+using NorreVio.Common.Configuration;
+using NorreVio.Common.SignatureHtmlGeneration;
+using Serilog;
+
+namespace NorreVio.Tests.Client;
+
+/// <summary>
+/// The client's container as Program.Main builds it, with the API answered by <see cref="Api"/>
+/// and a signed-in person who has accepted the terms and holds a personal organisation. Dispose it
+/// with <c>await using</c>: the state stores are only asynchronously disposable.
+/// </summary>
+public sealed class ClientHarness : BunitContext
+{
+    public FakeApiClient Api { get; } = new();
+    public PersonReadDto Person { get; }
+    public OrganizationReadDto PersonalOrganization { get; }
+    public List<OrganizationReadDto> Organizations { get; } = [];
+    public List<OrganizationMembershipDto> Memberships { get; } = [];
+    public List<SignatureReadDto> Signatures { get; } = [];
+    public List<StockTemplateDto> StockTemplates { get; } = [];
+    public List<CustomTemplateDto> CustomTemplates { get; } = [];
+
+    public ClientHarness(bool signedIn = true)
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        var personId = Guid.NewGuid();
+        Person = new PersonReadDto(personId, "Susan", "Chandler",
+            [new EmailAddressDto(Guid.NewGuid(), "susan@example.com", personId, true)], Guid.NewGuid())
+        {
+            AcceptedTermsAt = SystemClock.Instance.GetCurrentInstant()
+        };
+        PersonalOrganization = NewOrganization(Person.PersonalOrganizationId, "Susan Chandler");
+        PersonalOrganization.IsPersonal = true;
+        Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), PersonalOrganization.Id, personId,
+            OrganizationMembershipRole.Administrator));
+        AnswerSignInReads();
+
+        var settings = new ClientAppSettings(new ApiEndpointConfiguration { Endpoint = new Uri("http://127.0.0.1/") },
+            new AppEndpointConfiguration { Endpoint = new Uri("http://127.0.0.1/") }, "127.0.0.1",
+            new GoogleConfiguration(), "pk_none");
+        Services.RegisterAssemblyModules(typeof(Program).Assembly);
+        Services.AddSingleton<ILogger>(Log.Logger);
+        Services.AddSingleton(settings);
+        Services.AddSingleton(settings.ApiEndpoint);
+        Services.AddSingleton(settings.AppEndpoint);
+        Services.AddSingleton(settings.GoogleSettings);
+        Services.AddSingleton<JwtSecurityTokenHandler>();
+        Services.AddSingleton<AuthTokenProvider>();
+        Services.AddBlazoredModal();
+        Services.AddSingleton<ILocalStorageService, NoLocalStorage>();
+        Services.AddSingleton<SignedInUserEnricher>();
+        Services.AddSingleton<ISignatureHtmlGenerator, SignatureHtmlGenerator>();
+        Services.AddSingleton<PageTitle>();
+        Services.AddSingleton<BrowserCookies>();
+        Services.AddSingleton<NorreVioAuthenticationStateProvider>();
+        Services.AddSingleton<SignatureSpreadsheetCsvSerializer>();
+        Services.AddSingleton<IClock>(SystemClock.Instance);
+        Services.AddSingleton<SignalRMessagePump>();
+        Services.AddSingleton<IApiClient>(Api);
+        Services.AddSingleton(new Lazy<IApiClient>(() => Api));
+
+        var authorization = AddAuthorization();
+        if (signedIn)
+        {
+            authorization.SetAuthorized("susan@example.com");
+            authorization.SetClaims(new Claim(ClaimTypes.Sid, personId.ToString()),
+                new Claim(ClaimTypes.Email, "susan@example.com"));
+        }
+    }
+
+    public OrganizationReadDto NewOrganization(Guid id, string name)
+    {
+        var organization = (OrganizationReadDto)Activator.CreateInstance(typeof(OrganizationReadDto), true)!;
+        organization.Id = id;
+        organization.Name = name;
+        organization.BillingContactId = Person.PersonId;
+        organization.EmailAddress = "susan@example.com";
+        organization.DefaultTemplateId = Guid.NewGuid();
+        organization.AcceptedTermsAt = SystemClock.Instance.GetCurrentInstant();
+        organization.ActiveSubscriptions = [new SubscriptionDto(WellKnownPlans.FreePlanId, DateTimeOffset.UtcNow)];
+        Organizations.Add(organization);
+        return organization;
+    }
+
+    /// <summary>
+    /// Resolves every state store, as Program.Main does before the first render.
+    /// </summary>
+    public void Start() => Services.ActivateRequiredServices();
+
+    /// <summary>
+    /// Hands an event to every state store that observes its type, as SignalRMessagePump does.
+    /// </summary>
+    public async Task Publish<TEvent>(TEvent e) where TEvent : IEvent
+    {
+        foreach (var type in StateStoresModule.StateStoreTypes)
+            if (Services.GetRequiredService(type) is IObserveEvent<TEvent> observer)
+                await observer.Apply(e, CancellationToken.None);
+    }
+
+    private void AnswerSignInReads()
+    {
+        Api.On<FetchPersonRequestV1>(r => new FetchPersonResponseV1(Person));
+        Api.On<FetchPeopleRequestV1>(r => new FetchPeopleResponseV1([Person]));
+        Api.On<FetchOrganizationsRequestV1>(r => new FetchOrganizationsResponseV1(Organizations.ToArray()));
+        Api.On<FetchOrganizationRequestV1>(r => new FetchOrganizationResponseV1(Organizations.Single(o => o.Id == r.OrganizationId)));
+        Api.On<FetchOrganizationMembershipsRequestV1>(r =>
+            new FetchOrganizationMembershipsResponseV1(Memberships.Where(m => m.OrganizationId == r.OrganizationId).ToArray()));
+        Api.On<MembershipsRequestV1>(r => new MembershipsResponseV1(Memberships.ToArray()));
+        Api.On<PendingInvitationsRequestV1>(r => new PendingInvitationsResponseV1([]));
+        Api.On<FetchSignaturesRequestV1>(r => new FetchSignaturesResponseV1(Signatures.ToArray()));
+        Api.On<FetchStockTemplatesRequestV1>(r =>
+            new FetchStockTemplatesResponseV1(StockTemplates.ToArray(), TemplateAvailabilitySettings.Off()));
+        Api.On<FetchCustomTemplatesForCustomerRequestV1>(r =>
+            new FetchCustomTemplatesForCustomerResponseV1(CustomTemplates.Where(t => t.OwnerId == r.OrganizationId).ToArray()));
+    }
+
+    private sealed class NoLocalStorage : ILocalStorageService
+    {
+        public event EventHandler<ChangingEventArgs>? Changing { add { } remove { } }
+        public event EventHandler<ChangedEventArgs>? Changed { add { } remove { } }
+        public ValueTask ClearAsync(CancellationToken cancellationToken = default) => default;
+        public ValueTask<bool> ContainKeyAsync(string key, CancellationToken cancellationToken = default) => new(false);
+        public ValueTask<string?> GetItemAsStringAsync(string key, CancellationToken cancellationToken = default) => new((string?)null);
+        public ValueTask<T?> GetItemAsync<T>(string key, CancellationToken cancellationToken = default) => new(default(T));
+        public ValueTask<string?> KeyAsync(int index, CancellationToken cancellationToken = default) => new((string?)null);
+        public ValueTask<IEnumerable<string>> KeysAsync(CancellationToken cancellationToken = default) => new([]);
+        public ValueTask<int> LengthAsync(CancellationToken cancellationToken = default) => new(0);
+        public ValueTask RemoveItemAsync(string key, CancellationToken cancellationToken = default) => default;
+        public ValueTask RemoveItemsAsync(IEnumerable<string> keys, CancellationToken cancellationToken = default) => default;
+        public ValueTask SetItemAsStringAsync(string key, string data, CancellationToken cancellationToken = default) => default;
+        public ValueTask SetItemAsync<T>(string key, T data, CancellationToken cancellationToken = default) => default;
+    }
+}
+
+/// <summary>
+/// Answers each contract type with the function given for it and records what was sent; a
+/// contract with no answer fails as the API's 404 does.
+/// </summary>
+public sealed class FakeApiClient : IApiClient
+{
+    private readonly Dictionary<Type, Func<object, IResponse>> _answers = new();
+
+    public List<object> Sent { get; } = [];
+
+    public FakeApiClient On<TRequest>(Func<TRequest, IResponse> answer)
+    {
+        _answers[typeof(TRequest)] = r => answer((TRequest)r);
+        return this;
+    }
+
+    public IEnumerable<T> SentOf<T>() => Sent.OfType<T>();
+
+    public Task<TResponse> Do<TCommand, TResponse>(ICommand<TCommand, TResponse> command, CancellationToken cancellationToken = default)
+        where TCommand : ICommand<TCommand, TResponse> where TResponse : IResponse => Answer<TResponse>(command);
+
+    public Task<TResponse> Request<TRequest, TResponse>(IRequest<TRequest, TResponse> request, CancellationToken cancellationToken = default)
+        where TRequest : IRequest<TRequest, TResponse> where TResponse : IResponse => Answer<TResponse>(request);
+
+    public event Func<HttpRequestMessage, CancellationToken, Task>? OnBeforeHttpRequest { add { } remove { } }
+    public event Func<HttpResponseMessage, CancellationToken, Task>? OnAfterHttpResponse { add { } remove { } }
+
+    private Task<TResponse> Answer<TResponse>(object request)
+    {
+        lock (Sent) Sent.Add(request);
+        if (!_answers.TryGetValue(request.GetType(), out var answer))
+            throw new UserErrorApiClientException(new ProblemDetails("Not found", "Not found", 404,
+                $"No answer for {request.GetType().Name}", string.Empty, new Dictionary<string, object>()), string.Empty);
+        return Task.FromResult((TResponse)answer(request));
+    }
+}
