@@ -44,9 +44,12 @@ namespace NorreVio.App.Client.Infrastructure.State
 
         public async Task Apply(PersonChangedEventV1 e, CancellationToken cancellationToken)
         {
-            await Task.CompletedTask;
-
             Apply(e.Person);
+
+            // The signed-in person's cached profile follows the change, so that a reload does not
+            // start from a copy older than what the gates have already seen.
+            if (e.PersonId == SignedInPersonId)
+                await SaveCache(_localStorage, CacheKey(CacheName, CacheSchemaVersion), e.Person);
         }
 
         public async Task Apply(PersonDeletedEventV1 e, CancellationToken cancellationToken)

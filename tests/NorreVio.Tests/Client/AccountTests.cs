@@ -1,0 +1,161 @@
+using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using NorreVio.Api.Contracts;
+using NorreVio.Api.Contracts.Authentication;
+using NorreVio.Api.Contracts.Person;
+using NorreVio.Api.Contracts.Person.TermsOfService;
+using NorreVio.App.Client.Infrastructure.Authentication;
+using NorreVio.App.Client.Infrastructure.Logging;
+using NorreVio.App.Client.Infrastructure.State;
+using NorreVio.App.Client.Pages;
+using NorreVio.App.Client.Pages.Account;
+using NorreVio.App.Client.Shared;
+using Serilog.Events;
+using Serilog.Parsing;
+
+namespace NorreVio.Tests.Client;
+
+public class AccountTests
+{
+    private static string Token(Guid personId, DateTime expires) => new JwtSecurityTokenHandler().WriteToken(
+        new JwtSecurityToken(claims: [new Claim(ClaimTypes.Sid, personId.ToString()), new Claim(ClaimTypes.Email, "susan@example.com")],
+            notBefore: DateTime.UtcNow.AddHours(-3), expires: expires));
+
+    [Fact]
+    public async Task Signed_in_from_the_cookies_and_an_expired_auth_token_is_renewed_through_the_refresh_token()
+    {
+        await using var client = new ClientHarness(signedIn: false);
+        var personId = client.Person.PersonId;
+        var renewed = Token(personId, DateTime.UtcNow.AddHours(1));
+        client.JSInterop.Setup<string>("BrowserCookies.getAll").SetResult(
+            $"norrevio_auth_token={Token(personId, DateTime.UtcNow.AddHours(-1))}; norrevio_refresh_token={Token(personId, DateTime.UtcNow.AddDays(1))}");
+        client.Api.On<RefreshTokensRequestV1>(r => new RefreshTokensResponseV1(renewed, "next-refresh-token"));
+
+        var state = await client.Services.GetRequiredService<NorreVioAuthenticationStateProvider>().GetAuthenticationStateAsync();
+
+        Assert.True(state.User.Identity!.IsAuthenticated);
+        Assert.Equal(personId.ToString(), state.User.FindFirst(ClaimTypes.Sid)!.Value);
+        Assert.Single(client.Api.SentOf<RefreshTokensRequestV1>());
+        Assert.Contains(client.JSInterop.Invocations["BrowserCookies.set"], i => Equals(i.Arguments[1], renewed));
+    }
+
+    [Fact]
+    public async Task Signing_out_clears_the_cookies_and_leaves_nobody_signed_in()
+    {
+        await using var client = new ClientHarness(signedIn: false);
+        var cookies = client.JSInterop.Setup<string>("BrowserCookies.getAll");
+        cookies.SetResult($"norrevio_auth_token={Token(client.Person.PersonId, DateTime.UtcNow.AddHours(1))}");
+        var provider = client.Services.GetRequiredService<NorreVioAuthenticationStateProvider>();
+        Assert.True((await provider.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
+        var signedOut = new TaskCompletionSource();
+        provider.AuthenticationStateChanged += async t => { if (!(await t).User.Identity!.IsAuthenticated) signedOut.TrySetResult(); };
+        cookies.SetResult(string.Empty);
+
+        await provider.SignOut();
+        await signedOut.Task.WaitAsync(TimeSpan.FromSeconds(5));
+
+        Assert.NotEmpty(client.JSInterop.Invocations["BrowserCookies.clearAll"]);
+        Assert.Equal(["norrevio_refresh_token", "norrevio_auth_token"],
+            client.JSInterop.Invocations["BrowserCookies.remove"].Select(i => i.Arguments[0]));
+        Assert.False((await provider.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
+    }
+
+    [Fact]
+    public async Task A_person_who_has_not_accepted_the_terms_is_sent_to_accept_them_and_returned_to_the_page_asked_for()
+    {
+        await using var client = new ClientHarness();
+        client.Person.AcceptedTermsAt = null;
+        client.Api.On<AcceptTermsOfServiceCommandV1>(c =>
+        {
+            client.Person.AcceptedTermsAt = NodaTime.SystemClock.Instance.GetCurrentInstant();
+            return new AcceptTermsOfServiceResponseV1();
+        });
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+        var signatures = $"person/{client.Person.PersonId}/signatures";
+        navigation.NavigateTo(signatures);
+        client.Start();
+
+        var gate = client.Render<TermsOfServiceGate>();
+        gate.WaitForAssertion(() => Assert.Contains("account/accept-terms?RedirectUrl=", navigation.Uri));
+        var page = client.Render<AcceptTermsOfService>();
+        page.Find("button").Click();
+
+        page.WaitForAssertion(() => Assert.EndsWith(signatures, navigation.Uri));
+        Assert.Single(client.Api.SentOf<AcceptTermsOfServiceCommandV1>());
+    }
+
+    [Fact]
+    public async Task A_person_changed_event_updates_the_signed_in_person_without_a_reload()
+    {
+        await using var client = new ClientHarness();
+        client.Start();
+        var store = client.Services.GetRequiredService<LoggedInPersonStateStore>();
+        await WaitFor(() => store.LoggedInPerson != null);
+        var changed = new PersonReadDto(client.Person.PersonId, "Sue", "Chandler", client.Person.EmailAddresses,
+            client.Person.PersonalOrganizationId);
+
+        await client.Publish(new PersonChangedEventV1(changed));
+
+        Assert.Equal("Sue", store.LoggedInPerson!.GivenName);
+    }
+
+    [Fact]
+    public async Task The_dashboard_of_a_person_without_signatures_goes_to_their_signature_list()
+    {
+        await using var client = new ClientHarness();
+        client.Start();
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+
+        var dashboard = client.Render<Dashboard>();
+
+        dashboard.WaitForAssertion(() => Assert.EndsWith($"person/{client.Person.PersonId}/signatures", navigation.Uri),
+            TimeSpan.FromSeconds(5));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task The_new_version_notice_shows_only_while_the_server_reports_another_version(bool serverIsNewer)
+    {
+        await using var client = new ClientHarness();
+        var clientVersion = typeof(NewVersionNotification).Assembly.GetName().Version!;
+        client.Api.On<AppVersionRequestV1>(r => new AppVersionResponseV1(
+            serverIsNewer ? new Version(clientVersion.Major + 1, 0) : clientVersion));
+
+        var notice = client.Render<NewVersionNotification>();
+
+        await WaitFor(() => client.Api.SentOf<AppVersionRequestV1>().Any());
+        notice.WaitForAssertion(() => Assert.Equal(serverIsNewer, notice.Markup.Contains("new version")));
+    }
+
+    [Fact]
+    public void Log_events_carry_the_signed_in_person()
+    {
+        var personId = Guid.NewGuid();
+        SignedInUserEnricher.SetCurrentIdentity(new ClaimsIdentity(
+            [new Claim(ClaimTypes.Sid, personId.ToString()), new Claim(ClaimTypes.Email, "susan@example.com")], "Bearer"));
+        var logEvent = new LogEvent(DateTimeOffset.Now, LogEventLevel.Information, null,
+            new MessageTemplateParser().Parse("Application online"), []);
+
+        new Serilog.LoggerConfiguration().Enrich.With<SignedInUserEnricher>().WriteTo.Sink(new Capture(logEvent)).CreateLogger()
+            .Write(logEvent);
+
+        var user = Assert.IsType<StructureValue>(logEvent.Properties["SignedInUser"]);
+        Assert.Contains(user.Properties, p => p.Name == "PersonId" && p.Value.ToString() == personId.ToString());
+        SignedInUserEnricher.SetCurrentIdentity(null);
+    }
+
+    private sealed class Capture(LogEvent expected) : Serilog.Core.ILogEventSink
+    {
+        public void Emit(LogEvent logEvent) => Assert.Same(expected, logEvent);
+    }
+
+    private static async Task WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
+        Assert.True(condition());
+    }
+}
