@@ -13,7 +13,7 @@ namespace NorreVio.App.Client.Pages.Organizations;
 [Route("organizations/{organizationId:guid}/preview")]
 [Authorize]
 [Layout(typeof(OrganizationLayout))]
-public class Preview : SafeComponentBase
+public partial class Preview : SafeComponentBase
 {
     [Inject]
     protected NavigationManager NavigationManager { get; set; } = null!;
