@@ -1,0 +1,184 @@
+using Blazored.Modal;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using NorreVio.Api.Contracts.Extensions;
+using NorreVio.Api.Contracts.Person;
+using NorreVio.Api.Contracts.Person.Signatures;
+using NorreVio.Api.Contracts.Templates;
+using NorreVio.App.Client.CascadingValueProviders;
+using NorreVio.App.Client.Infrastructure.State;
+using NorreVio.App.Client.Pages.Signatures;
+
+namespace NorreVio.Tests.Client;
+
+public class SignatureTests
+{
+    [Fact]
+    public async Task The_list_shows_the_signatures_and_an_archived_one_only_when_asked_for_until_it_is_unarchived()
+    {
+        await using var client = new ClientHarness();
+        client.Stock("Classic");
+        var home = client.Signature("Home");
+        client.Signature("Work");
+        await Start(client);
+        client.Api.On<ArchiveSignatureCommandV1>(c => new ArchiveSignatureResponseV1());
+        client.Api.On<UnarchiveSignatureCommandV1>(c => new UnarchiveSignatureResponseV1());
+        await SignaturesLoaded(client);
+        var page = client.Render<List>(p => p.Add(x => x.PersonId, client.Person.PersonId));
+        page.WaitForAssertion(() => Assert.Equal(["Home", "Work"], page.FindAll("h3.card-title").Select(e => e.TextContent)));
+
+        await Settled(page);
+        page.WaitForAssertion(() => page.FindAll("a").First(a => a.TextContent == "Archive").Click());
+        home.IsArchived = true;
+        await client.Publish(new SignatureChangedEventV1(home));
+        page.WaitForAssertion(() => Assert.Equal(["Work"], page.FindAll("h3.card-title").Select(e => e.TextContent)));
+        await Settled(page);
+        page.WaitForAssertion(() => page.Find("#show-archived").Change(true));
+        page.WaitForAssertion(() => page.FindAll("a").Single(a => a.TextContent == "Unarchive").Click());
+
+        Assert.Equal(home.Id, client.Api.SentOf<ArchiveSignatureCommandV1>().Single().SignatureId);
+        Assert.Equal(home.Id, client.Api.SentOf<UnarchiveSignatureCommandV1>().Single().SignatureId);
+    }
+
+    [Fact]
+    public async Task Creating_sends_the_prefilled_fields_the_chosen_name_as_slug_and_previews_the_template()
+    {
+        await using var client = new ClientHarness();
+        var classic = client.Stock("Classic");
+        await Start(client);
+        client.Api.On<CreateSignatureCommandV1>(c => new CreateSignatureResponseV1(Guid.NewGuid()));
+        var page = client.Render<Create>(p => p.Add(x => x.PersonId, client.Person.PersonId));
+        page.WaitForAssertion(() => Assert.Contains("<b>Susan Chandler</b>", page.Find("iframe").GetAttribute("srcdoc")));
+        await Settled(page);
+
+        page.Find("form").Submit();
+        Assert.Empty(client.Api.SentOf<CreateSignatureCommandV1>());
+        page.WaitForAssertion(() => page.Find("#name").Change("Work Mail"));
+        page.WaitForAssertion(() => page.Find("#description").Change("For work"));
+        page.WaitForAssertion(() => page.Find("form").Submit());
+
+        page.WaitForState(() => client.Api.SentOf<CreateSignatureCommandV1>().Any());
+        var sent = client.Api.SentOf<CreateSignatureCommandV1>().Single().Signature;
+        Assert.Equal(("work-mail", classic.Id, client.Person.EmailAddresses[0].Id, "Susan"),
+            (sent.Slug, sent.TemplateId, sent.EmailAddressId, sent.Fields["GivenName"]));
+        Assert.EndsWith($"person/{client.Person.PersonId}/signatures", client.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task Moving_a_signature_to_an_organisations_address_asks_first_and_then_takes_its_default_template()
+    {
+        await using var client = new ClientHarness();
+        client.Stock("Classic");
+        var acme = client.NewOrganization(Guid.NewGuid(), "Acme");
+        var compact = client.Stock("Compact");
+        acme.DefaultTemplateId = compact.Id;
+        var acmeAddress = new EmailAddressDto(Guid.NewGuid(), "susan@acme.example", acme.Id, false);
+        client.Person.EmailAddresses = [.. client.Person.EmailAddresses, acmeAddress];
+        var signature = client.Signature("Work");
+        client.Api.On<UpdateSignatureCommandV1>(c => new UpdateSignatureResponseV1());
+        await Start(client);
+        await SignaturesLoaded(client);
+        var page = client.Render<CascadingBlazoredModal>(p => p.AddChildContent<Edit>(e => e
+            .Add(x => x.PersonId, client.Person.PersonId).Add(x => x.SignatureId, signature.Id)));
+        page.WaitForElement("#emailAddress");
+        await Settled(page);
+
+        var choosing = page.Find("#emailAddress").ChangeAsync(new ChangeEventArgs { Value = acmeAddress.Id.ToString() });
+        page.WaitForAssertion(() => Assert.Contains("belongs to Acme", page.Find(".blazored-modal").TextContent));
+        page.WaitForAssertion(() => page.FindAll("button").Single(b => b.TextContent == "Move to Acme").Click());
+        await choosing;
+        page.WaitForAssertion(() => page.Find("form").Submit());
+
+        page.WaitForState(() => client.Api.SentOf<UpdateSignatureCommandV1>().Any());
+        var sent = client.Api.SentOf<UpdateSignatureCommandV1>().Single().Signature;
+        Assert.Equal((acmeAddress.Id, compact.Id, "susan@acme.example"), (sent.EmailAddressId, sent.TemplateId, sent.Fields["EmailAddress"]));
+    }
+
+    [Fact]
+    public async Task Deleting_waits_for_the_slug_to_be_typed_then_deletes_and_returns_to_the_list()
+    {
+        await using var client = new ClientHarness();
+        client.Stock("Classic");
+        var signature = client.Signature("Work Mail");
+        await Start(client);
+        client.Api.On<DeleteSignatureCommandV1>(c => new DeleteSignatureResponseV1());
+        await SignaturesLoaded(client);
+        var page = client.Render<Delete>(p => p.Add(x => x.PersonId, client.Person.PersonId).Add(x => x.SignatureId, signature.Id));
+        page.WaitForElement("#confirmationText");
+        await Settled(page);
+
+        page.WaitForAssertion(() => page.Find("#confirmationText").Input("work"));
+        Assert.True(page.Find("button[type=submit]").HasAttribute("disabled"));
+        page.WaitForAssertion(() => page.Find("#confirmationText").Input("work-mail"));
+        page.Find("form").Submit();
+
+        page.WaitForAssertion(() => Assert.Equal(signature.Id, client.Api.SentOf<DeleteSignatureCommandV1>().Single().SignatureId));
+        Assert.EndsWith($"person/{client.Person.PersonId}/signatures", client.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task Setup_shows_the_snippet_linking_the_rendered_signature_and_each_email_clients_steps()
+    {
+        await using var client = new ClientHarness();
+        client.Stock("Classic");
+        var signature = client.Signature("Work");
+        await Start(client);
+
+        await SignaturesLoaded(client);
+        var page = client.Render<Setup>(p => p.Add(x => x.PersonId, client.Person.PersonId).Add(x => x.SignatureId, signature.Id));
+
+        page.WaitForAssertion(() => Assert.Equal($"{signature.Href}", page.Find("#snippet a").GetAttribute("href")));
+        Assert.Equal($"{signature.Src}", page.Find("#snippet img").GetAttribute("src"));
+        Assert.Contains("Setting up with Gmail", page.Markup);
+        Assert.Contains("Setting up manually", page.Markup);
+    }
+
+    /// <summary>
+    /// Starts the stores, with the route's person id being the signed-in person's. The signature
+    /// store comes first so it hears the person arrive, which test threads may otherwise outrun.
+    /// </summary>
+    internal static async Task Start(ClientHarness client)
+    {
+        client.Services.GetRequiredService<SignatureStateStore>();
+        client.Start();
+        client.Services.GetRequiredService<PersonIdProvider>().Value = client.Person.PersonId;
+        await WaitFor(() => client.Services.GetRequiredService<PersonProvider>().Value != null);
+    }
+
+    private static async Task SignaturesLoaded(ClientHarness client) =>
+        await WaitFor(() => client.Services.GetRequiredService<SignatureStateStore>().HasLoadedSignaturesFor(client.Person.PersonId));
+
+    /// <summary>Waits until the stores' late events stop re-rendering the page, so a click finds its handler.</summary>
+    internal static async Task Settled<T>(IRenderedComponent<T> page) where T : IComponent
+    {
+        for (var (i, count) = (0, -1); i < 40 && count != page.RenderCount; i++, await Task.Delay(100)) count = page.RenderCount;
+    }
+
+    internal static async Task WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
+        Assert.True(condition());
+    }
+}
+
+internal static class SignatureHarness
+{
+    public static StockTemplateDto Stock(this ClientHarness client, string name)
+    {
+        var template = new StockTemplateDto(Guid.NewGuid(), name, $"{name} stock", "<b>{{ GivenName }} {{ FamilyName }}</b>");
+        client.StockTemplates.Add(template);
+        return template;
+    }
+
+    public static SignatureReadDto Signature(this ClientHarness client, string name)
+    {
+        var (person, id) = (client.Person, Guid.NewGuid());
+        var signature = new SignatureReadDto(id, person.PersonId, name.ToSlug(), name, $"{name} mail",
+            person.EmailAddresses[0].Id, client.StockTemplates[0].Id, new() { ["GivenName"] = "Susan" },
+            new Uri($"http://127.0.0.1/person/{person.PersonId}/signature/{id}/sig.png"),
+            new Uri($"http://127.0.0.1/person/{person.PersonId}/signature/{id}/index.html"));
+        client.Signatures.Add(signature);
+        return signature;
+    }
+}
