@@ -89,7 +89,7 @@ public partial class Edit : SafeComponentBase
 
     private void OnAnyCustomTemplateEvent(CustomTemplateDto template)
     {
-        if (template.OwnerId != CustomerId) return;
+        if (template.OwnerId != CustomerId && template.OwnerId != Person?.PersonalOrganizationId) return;
 
         if (template.Id == TemplateId)
             Load(template);
