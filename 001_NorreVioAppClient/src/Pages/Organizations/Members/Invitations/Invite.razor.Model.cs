@@ -51,6 +51,6 @@ public partial class Invite
         /// some value.
         /// </summary>
         [Required]
-        public OrganizationMembershipRole Role { get; set; }
+        public OrganizationMembershipRole Role { get; set; } = OrganizationMembershipRole.Member;
     }
 }
