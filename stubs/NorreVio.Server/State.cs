@@ -114,7 +114,7 @@ public static class Seed
                 "Name, position and organisation over your contact details.",
                 "<table cellpadding=\"0\" cellspacing=\"0\" style=\"font-family:Arial,sans-serif;font-size:13px;color:#333\"><tr><td>" +
                 "<strong style=\"font-size:15px\">{{ GivenName }} {{ FamilyName }}</strong><br>" +
-                "{{ PositionTitle }}, {{ Organisation }}<br>" + contact +
+                "{{ PositionTitle }}, {{ Organization }}<br>" + contact +
                 "</td></tr></table>"),
             new StockTemplateDto(Guid.Parse("5a7c0000-0000-4000-8000-000000000002"), "Compact",
                 "Everything on one line.",

@@ -11,6 +11,7 @@ using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Pages.Organizations.Shared;
 using NorreVio.App.Client.Shared;
 using NorreVio.Common.SignatureDataExtraction;
+using NorreVio.Common.SignatureFields;
 
 namespace NorreVio.App.Client.Pages.Organizations;
 
@@ -46,9 +47,17 @@ public class DefaultSignaturePreview : SafeComponentBase
 
     /// <summary>
     /// The fields are extracted again on every render, so a changed organisation is shown without
-    /// caching.
+    /// caching; the organisation's field defaults apply to them as they do to members' signatures.
     /// </summary>
-    private IDictionary<string, string> Fields => SignatureDataExtractor.ExtractFieldsFromOrganization(Organization);
+    private IDictionary<string, string> Fields
+    {
+        get
+        {
+            var fields = FieldDefaultsResolver.Resolve(SignatureDataExtractor.ExtractFieldsFromOrganization(Organization), Organization.FieldDefaults);
+            SignatureDataExtractor.AddDerivedFields(fields);
+            return fields;
+        }
+    }
     
     protected override void OnInitialized()
     {
