@@ -1,0 +1,202 @@
+using Blazored.Modal;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using NorreVio.Api.Client;
+using NorreVio.Api.Contracts;
+using NorreVio.Api.Contracts.Organizations;
+using NorreVio.Api.Contracts.Organizations.DomainNames;
+using NorreVio.Api.Contracts.Organizations.FieldDefaults;
+using NorreVio.Api.Contracts.Organizations.Invitations;
+using NorreVio.Api.Contracts.Organizations.Members;
+using NorreVio.Api.Contracts.Organizations.TermsOfService;
+using NorreVio.Api.Contracts.Person;
+using NorreVio.Api.Contracts.Person.Organizations;
+using NorreVio.Api.Contracts.Templates;
+using NorreVio.Common.Serialization;
+using NorreVio.App.Client.CascadingValueProviders;
+using NorreVio.App.Client.Infrastructure.State;
+using NorreVio.App.Client.Pages.Organizations;
+using NorreVio.App.Client.Shared;
+using FieldDefaultsEdit = NorreVio.App.Client.Pages.Organizations.FieldDefaults.Edit;
+using DomainNameList = NorreVio.App.Client.Pages.Organizations.DomainNames.List;
+using MemberList = NorreVio.App.Client.Pages.Organizations.Members.List;
+using Invite = NorreVio.App.Client.Pages.Organizations.Members.Invitations.Invite;
+
+namespace NorreVio.Tests.Client;
+
+public class OrganizationTests
+{
+    private static readonly StockTemplateDto _stock = new(Guid.NewGuid(), "Plain", "Plain.",
+        "{{ PositionTitle }}|{{ PhoneNumber }}|{{ Organization }}");
+
+    /// <summary>An organisation in which the person has the role, shown as the current one (as its route would).</summary>
+    private static async Task<OrganizationReadDto> Open(ClientHarness client, OrganizationMembershipRole role = OrganizationMembershipRole.Administrator)
+    {
+        var organization = client.NewOrganization(Guid.NewGuid(), "Acme Widgets");
+        client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), organization.Id, client.Person.PersonId, role));
+        client.StockTemplates.Add(_stock);
+        organization.DefaultTemplateId = _stock.Id;
+        client.Start();
+        client.Services.GetRequiredService<OrganizationIdProvider>().Value = organization.Id;
+        var provider = client.Services.GetRequiredService<OrganizationProvider>();
+        await WaitFor(() => provider.Value.Name == organization.Name);
+        return organization;
+    }
+
+    [Fact]
+    public async Task Creating_an_organisation_sends_the_name_the_person_and_the_first_stock_template_then_opens_its_members()
+    {
+        await using var client = new ClientHarness();
+        client.StockTemplates.AddRange([new StockTemplateDto(Guid.NewGuid(), "Compact", "", ""), _stock]);
+        var id = Guid.NewGuid();
+        client.Api.On<CreateOrganizationCommandV1>(c => new CreateOrganizationResponseV1(id));
+        client.Start();
+        await WaitFor(() => client.Services.GetRequiredService<TemplatesStateStore>().StockTemplates.Count == 2);
+
+        var page = client.Render<Create>();
+        await On(page, "#name", e => e.Change("Acme Widgets"));
+        await On(page, "form", e => e.Submit());
+
+        var command = Assert.Single(client.Api.SentOf<CreateOrganizationCommandV1>());
+        Assert.Equal(("Acme Widgets", client.Person.PersonId, client.StockTemplates[0].Id),
+            (command.Organization.Name, command.Organization.BillingContactId, command.DefaultTemplateId));
+        Assert.EndsWith($"organizations/{id}/members/List", client.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task Deleting_an_organisation_waits_for_its_slug_then_sends_the_delete_and_goes_to_the_dashboard()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        client.Api.On<DeleteOrganizationCommandV1>(c => new DeleteOrganizationResponseV1());
+
+        var page = client.Render<Delete>(p => p.Add(d => d.OrganizationId, organization.Id));
+        await On(page, "#confirmationText", e => e.Input("Acme Widgets"));
+        Assert.True(page.Find("button[type=submit]").HasAttribute("disabled"));
+        await On(page, "#confirmationText", e => e.Input("acme-widgets"));
+        await On(page, "form", e => e.Submit());
+
+        page.WaitForAssertion(() => Assert.EndsWith("dashboard", client.Services.GetRequiredService<NavigationManager>().Uri));
+        Assert.Equal(organization.Id, Assert.Single(client.Api.SentOf<DeleteOrganizationCommandV1>()).OrganizationId);
+    }
+
+    [Fact]
+    public async Task An_administrator_is_sent_to_accept_the_organisations_terms_and_returned_to_the_page_asked_for()
+    {
+        await using var client = new ClientHarness();
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+        var organization = await Open(client);
+        organization.AcceptedTermsAt = null;
+        var members = $"organizations/{organization.Id}/members/List";
+        navigation.NavigateTo(members);
+        client.Api.On<AcceptOrganizationTermsOfServiceCommandV1>(c =>
+        {
+            organization.AcceptedTermsAt = NodaTime.SystemClock.Instance.GetCurrentInstant();
+            return new AcceptOrganizationTermsOfServiceResponseV1();
+        });
+
+        client.Render<OrganizationTermsOfServiceGate>();
+        await WaitFor(() => navigation.Uri.Contains($"organizations/{organization.Id}/accept-terms?RedirectUrl="));
+        await On(client.Render<AcceptTermsOfService>(p => p.Add(a => a.OrganizationId, organization.Id)), "button", e => e.Click());
+
+        await WaitFor(() => navigation.Uri.EndsWith(members));
+        Assert.Single(client.Api.SentOf<AcceptOrganizationTermsOfServiceCommandV1>());
+    }
+
+    [Fact]
+    public async Task Field_defaults_are_saved_by_mode_and_the_default_signature_preview_follows_them()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        client.Api.On<UpdateOrganizationFieldDefaultsCommandV1>(c => new UpdateOrganizationFieldDefaultsResponseV1());
+        organization.PhoneNumber = "02 5550 1234";
+
+        var page = client.Render<FieldDefaultsEdit>(p => p.Add(e => e.OrganizationId, organization.Id));
+        page.WaitForAssertion(() => Assert.Contains("|02 5550 1234|Acme Widgets", page.Markup));
+        await On(page, "#PositionTitle", e => e.Change("Team member"));
+        await On(page, "#mode-disabled-PhoneNumber", e => e.Change(true));
+        await On(page, "#mode-enforce-Location", e => e.Change(true));
+        await On(page, "form", e => e.Submit());
+
+        var sent = Assert.Single(client.Api.SentOf<UpdateOrganizationFieldDefaultsCommandV1>()).FieldDefaults;
+        Assert.Equal([("PhoneNumber", "", FieldDefaultMode.Disabled), ("PositionTitle", "Team member", FieldDefaultMode.Default)],
+            sent.Select(d => (d.Key, d.Value, d.Mode)));
+        var saved = new ApiClientSerializer().Clone(organization);
+        saved.FieldDefaults = sent;
+        await page.InvokeAsync(() => client.Publish(new OrganizationChangedEventV1(saved)));
+        page.WaitForAssertion(() => Assert.Contains("Team member||Acme Widgets", page.Markup));
+    }
+
+    [Fact]
+    public async Task A_domain_name_is_removed_only_once_the_modal_confirms()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        organization.DomainNames = [new DomainNameDto(Guid.NewGuid(), "widgets.example"), new DomainNameDto(Guid.NewGuid(), "acme.example")];
+        client.Api.On<DeleteDomainNameCommandV1>(c => new DeleteDomainNameResponseV1());
+
+        var page = client.Render<CascadingBlazoredModal>(p => p.AddChildContent<DomainNameList>(l => l.Add(d => d.OrganizationId, organization.Id)));
+        Assert.Equal(["acme.example", "widgets.example"], page.FindAll("tbody td:first-child").Select(td => td.TextContent));
+        await page.InvokeAsync(() => page.FindAll("tbody button")[1].Click());
+        await On(page, "button.btn-outline-secondary", e => e.Click());
+        Assert.Empty(client.Api.SentOf<DeleteDomainNameCommandV1>());
+        await page.InvokeAsync(() => page.FindAll("tbody button")[1].Click());
+        await On(page, "button.btn-danger", e => e.Click());
+
+        await WaitFor(() => client.Api.SentOf<DeleteDomainNameCommandV1>().Any());
+        var command = Assert.Single(client.Api.SentOf<DeleteDomainNameCommandV1>());
+        Assert.Equal((organization.Id, organization.DomainNames[0].Id), (command.OrganizationId, command.DomainNameId));
+    }
+
+    [Fact]
+    public async Task A_refused_role_change_puts_the_members_role_back()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        var colleague = new PersonReadDto(Guid.NewGuid(), "Bob", "Builder", [], Guid.NewGuid());
+        client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), organization.Id, colleague.PersonId, OrganizationMembershipRole.Member));
+        client.Api.On<FetchPeopleRequestV1>(r => new FetchPeopleResponseV1([client.Person, colleague]));
+        client.Api.On<ChangeMemberRoleCommandV1>(c => throw new UserErrorApiClientException(
+            new ProblemDetails("Invalid", "Invalid", 400, "An organisation needs at least one administrator.", "", new Dictionary<string, object>()), ""));
+
+        var page = client.Render<MemberList>(p => p.Add(l => l.OrganizationId, organization.Id).Add(l => l.ViewMode, "List"));
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tbody tr").Count));
+        var susan = () => page.FindAll("tbody tr").Single(tr => tr.TextContent.Contains("Susan"));
+        await page.InvokeAsync(() => susan().QuerySelector("select")!.Change(nameof(OrganizationMembershipRole.Member)));
+        await page.InvokeAsync(() => susan().QuerySelector("form")!.Submit());
+
+        var command = Assert.Single(client.Api.SentOf<ChangeMemberRoleCommandV1>());
+        Assert.Equal((client.Person.PersonId, OrganizationMembershipRole.Member), (command.PersonId, command.Role));
+        page.WaitForAssertion(() => Assert.Equal(nameof(OrganizationMembershipRole.Administrator), susan().QuerySelector("select")!.GetAttribute("value")));
+    }
+
+    [Fact]
+    public async Task An_invitation_left_at_the_role_the_page_shows_goes_out_as_a_Member()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        client.Api.On<InviteMemberCommandV1>(c => new InviteMemberResponseV1(Guid.NewGuid()));
+
+        var page = client.Render<Invite>(p => p.Add(i => i.OrganizationId, organization.Id));
+        await On(page, "#emailAddress", e => e.Change("dave@example.com"));
+        await On(page, "form", e => e.Submit());
+
+        var command = Assert.Single(client.Api.SentOf<InviteMemberCommandV1>());
+        Assert.Equal(("dave@example.com", OrganizationMembershipRole.Member), (command.EmailAddress, command.Role));
+        Assert.Equal(nameof(OrganizationMembershipRole.Member), page.Find("#role").GetAttribute("value"));
+    }
+
+    /// <summary>Acts on an element once it shows, on the renderer's own thread so no render comes between.</summary>
+    private static async Task On<T>(IRenderedComponent<T> page, string selector, Action<AngleSharp.Dom.IElement> act) where T : IComponent
+    {
+        page.WaitForElement(selector);
+        await page.InvokeAsync(() => act(page.Find(selector)));
+    }
+
+    private static async Task WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
+        Assert.True(condition());
+    }
+}
