@@ -62,6 +62,17 @@ public partial class ApplyToAllSignatures : SafeComponentBase
     }
 
     /// <summary>
+    /// Asks the store for the organisation's templates, so a custom template opened here directly
+    /// arrives (through CustomTemplateChanged) to be previewed.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        base.OnParametersSet();
+
+        TemplatesStateStore.BumpOrganization(OrganizationId);
+    }
+
+    /// <summary>
     /// The store raises this for every custom template, so only changes to the template being
     /// previewed trigger a re-render.
     /// </summary>

@@ -75,8 +75,8 @@ public partial class List : SafeComponentBase
 
     /// <summary>
     /// Only custom templates can be edited or deleted, so stock templates always return false. The
-    /// template's owner qualifies, and so does this person whenever any membership in the store
-    /// gives them the Administrator role.
+    /// template's owner qualifies, and so does this person when their membership of this
+    /// organisation gives them the Administrator role.
     /// </summary>
     private bool CanModify(TemplateDto template)
     {
@@ -88,7 +88,7 @@ public partial class List : SafeComponentBase
             }
 
             if (OrganizationsStateStore.Memberships
-                .Where(m => m.PersonId == Person.PersonId)
+                .Where(m => m.OrganizationId == OrganizationId && m.PersonId == Person.PersonId)
                 .Where(m => m.Role == OrganizationMembershipRole.Administrator)
                 .Any())
             {
