@@ -1,6 +1,8 @@
+using System.Text;
 using Blazored.Modal;
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using NorreVio.Api.Client;
 using NorreVio.Api.Contracts;
@@ -9,6 +11,9 @@ using NorreVio.Api.Contracts.Organizations.DomainNames;
 using NorreVio.Api.Contracts.Organizations.FieldDefaults;
 using NorreVio.Api.Contracts.Organizations.Invitations;
 using NorreVio.Api.Contracts.Organizations.Members;
+using NorreVio.Api.Contracts.Organizations.Signatures;
+using NorreVio.Api.Contracts.Organizations.Templates;
+using NorreVio.Api.Contracts.Person.Signatures;
 using NorreVio.Api.Contracts.Organizations.TermsOfService;
 using NorreVio.Api.Contracts.Person;
 using NorreVio.Api.Contracts.Person.Organizations;
@@ -17,11 +22,15 @@ using NorreVio.Common.Serialization;
 using NorreVio.App.Client.CascadingValueProviders;
 using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Pages.Organizations;
+using NorreVio.App.Client.Pages.Organizations.BulkUpdates;
+using NorreVio.App.Client.Pages.Organizations.Templates;
+using SignatureEditor = NorreVio.App.Client.Pages.Signatures.SignatureEditor;
 using NorreVio.App.Client.Shared;
 using FieldDefaultsEdit = NorreVio.App.Client.Pages.Organizations.FieldDefaults.Edit;
 using DomainNameList = NorreVio.App.Client.Pages.Organizations.DomainNames.List;
 using MemberList = NorreVio.App.Client.Pages.Organizations.Members.List;
 using Invite = NorreVio.App.Client.Pages.Organizations.Members.Invitations.Invite;
+using TemplateList = NorreVio.App.Client.Pages.Organizations.Templates.List;
 
 namespace NorreVio.Tests.Client;
 
@@ -185,6 +194,100 @@ public class OrganizationTests
         var command = Assert.Single(client.Api.SentOf<InviteMemberCommandV1>());
         Assert.Equal(("dave@example.com", OrganizationMembershipRole.Member), (command.EmailAddress, command.Role));
         Assert.Equal(nameof(OrganizationMembershipRole.Member), page.Find("#role").GetAttribute("value"));
+    }
+
+    [Theory]
+    [InlineData(OrganizationMembershipRole.Administrator)]
+    [InlineData(OrganizationMembershipRole.Member)]
+    public async Task Organisation_templates_offer_Edit_and_Delete_only_to_the_organisations_administrators(OrganizationMembershipRole role)
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client, role);
+        client.CustomTemplates.Add(new CustomTemplateDto(Guid.NewGuid(), "Brand", "Ours.", "<p>{{ GivenName }}</p>", organization.Id));
+        var organizations = client.Services.GetRequiredService<OrganizationsStateStore>();
+        // As the header and the terms gate do, the person's memberships are loaded: they administer their personal organisation.
+        await WaitFor(() => organizations.MembershipsFor(organization.Id).Any() && organizations.MembershipsFor(client.PersonalOrganization.Id).Any());
+
+        var page = client.Render<TemplateList>(p => p.Add(l => l.OrganizationId, organization.Id));
+        page.WaitForAssertion(() => Assert.Contains("Clone", page.Markup));
+
+        Assert.Equal(role == OrganizationMembershipRole.Administrator ? ["Clone", "Edit", "Delete"] : ["Clone"],
+            page.FindAll("a").Select(a => a.TextContent.Trim()).Where(t => t is "Clone" or "Edit" or "Delete"));
+    }
+
+    [Fact]
+    public async Task Applying_a_template_opened_directly_fetches_it_for_the_preview_and_sends_it_to_all_signatures()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        var template = new CustomTemplateDto(Guid.NewGuid(), "Brand", "Ours.", "<p>Brand of {{ GivenName }}</p>", organization.Id);
+        client.CustomTemplates.Add(template);
+        client.Api.On<ApplyTemplateToAllSignaturesCommandV1>(c => new ApplyTemplateToAllSignaturesResponseV1());
+
+        var page = client.Render<ApplyToAllSignatures>(p => p.Add(a => a.OrganizationId, organization.Id).Add(a => a.TemplateId, template.Id));
+        await WaitFor(() => client.Services.GetRequiredService<TemplatesStateStore>().Template(template.Id) != null);
+        page.Render();
+        Assert.Contains("Brand of", page.Markup);
+        await On(page, "button", e => e.Click());
+
+        var command = Assert.Single(client.Api.SentOf<ApplyTemplateToAllSignaturesCommandV1>());
+        Assert.Equal((organization.Id, template.Id), (command.OrganizationId, command.TemplateId));
+        Assert.EndsWith($"organizations/{organization.Id}/organization-template", client.Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task Bulk_updates_download_the_members_signatures_as_CSV_and_upload_a_changed_file_back()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        var blob = new SignatureBlobDto(null, "bob@acme.example", "work", "Work", "For work.", _stock.Id)
+            { GivenName = "Bob", FamilyName = "Builder", PhoneNumber = "0400 000 001", PositionTitle = "Builder" };
+        client.Api.On<BulkSignaturesForOrganizationRequestV1>(r => new BulkSignaturesForOrganizationResponseV1([blob]));
+        client.Api.On<BulkUpdateSignaturesForOrganizationCommandV1>(c => new UpdateSignaturesResponseV1());
+
+        var page = client.Render<Upload>(p => p.Add(u => u.OrganizationId, organization.Id));
+        await On(page, "button", e => e.Click());
+        await WaitFor(() => client.JSInterop.Invocations["FileDownloader.download"].Any());
+        var download = client.JSInterop.Invocations["FileDownloader.download"].Single();
+        Assert.Equal(("text/csv", "Signatures for Acme Widgets.csv"), (download.Arguments[0], download.Arguments[1]));
+        var csv = Encoding.UTF8.GetString((byte[])download.Arguments[2]!).Replace("0400 000 001", "0400 000 002");
+        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText(csv, "signatures.csv"));
+
+        await WaitFor(() => client.Api.SentOf<BulkUpdateSignaturesForOrganizationCommandV1>().Any());
+        var uploaded = Assert.Single(Assert.Single(client.Api.SentOf<BulkUpdateSignaturesForOrganizationCommandV1>()).Signatures);
+        Assert.Equal(("bob@acme.example", "work", "Builder", "0400 000 002"),
+            (uploaded.SignatureEmailAddress, uploaded.SignatureSlug, uploaded.PositionTitle, uploaded.PhoneNumber));
+        await WaitFor(() => client.Services.GetRequiredService<NavigationManager>().Uri.EndsWith($"organizations/{organization.Id}/members/Tile"));
+    }
+
+    [Fact]
+    public async Task A_personal_signature_moves_to_an_organisations_address_only_once_confirmed_and_takes_its_template()
+    {
+        await using var client = new ClientHarness();
+        var home = new StockTemplateDto(Guid.NewGuid(), "Home", "Homely.", "<p>{{ GivenName }} at home</p>");
+        client.StockTemplates.Add(home);
+        var organization = await Open(client);
+        var work = new EmailAddressDto(Guid.NewGuid(), "susan@acme.example", organization.Id, false);
+        client.Person.EmailAddresses = [.. client.Person.EmailAddresses, work];
+        client.Services.GetRequiredService<PersonIdProvider>().Value = client.Person.PersonId;
+        await WaitFor(() => client.Services.GetRequiredService<PersonProvider>().Value != null);
+        var signature = new SignatureUpdateDto(Guid.NewGuid(), client.Person.PersonId, "home", "Home", "At home.",
+            client.Person.EmailAddresses[0].Id, home.Id, new Dictionary<string, string> { ["GivenName"] = "Susan" });
+        SignatureUpdateDto? saved = null;
+
+        var page = client.Render<CascadingBlazoredModal>(p => p.AddChildContent<SignatureEditor>(e => e
+            .Add(x => x.EditModel, signature).Add(x => x.IsExistingSignature, true).Add(x => x.SubmitButtonText, "Save")
+            .Add(x => x.OnValidSubmit, (SignatureUpdateDto s) => saved = s)));
+        await On(page, "#emailAddress", e => e.Change(work.Id.ToString()));
+        await On(page, "button.btn-outline-secondary", e => e.Click());
+        Assert.Equal(client.Person.EmailAddresses[0].Id, signature.EmailAddressId);
+        await On(page, "#emailAddress", e => e.Change(work.Id.ToString()));
+        await On(page, "button.btn-primary:not([type=submit])", e => e.Click());
+        await WaitFor(() => signature.EmailAddressId == work.Id);
+        await On(page, "form", e => e.Submit());
+
+        Assert.Same(signature, saved);
+        Assert.Equal((work.Id, _stock.Id, "susan@acme.example"), (saved!.EmailAddressId, saved.TemplateId, saved.Fields["EmailAddress"]));
     }
 
     /// <summary>Acts on an element once it shows, on the renderer's own thread so no render comes between.</summary>
