@@ -27,6 +27,8 @@ public sealed class State
     public List<Invitation> Invitations { get; } = [];
     public List<StockTemplateDto> StockTemplates { get; } = Seed.StockTemplates();
     public List<PlanDto> Plans { get; } = Seed.Plans();
+    /// <summary>The names of the discounts applied to each organisation.</summary>
+    public Dictionary<Guid, List<string>> AppliedDiscounts { get; } = [];
 
     public PersonReadDto Person(Guid id) =>
         People.FirstOrDefault(p => p.PersonId == id) ?? throw ApiProblem.NotFound("Person", id);
@@ -102,6 +104,12 @@ public static class Dto
 public static class Seed
 {
     public static readonly Guid TeamPlanId = Guid.Parse("3e3a1a51-2f6e-4f9f-9b1a-f3ee00000002");
+
+    /// <summary>The promotion codes billing knows, each with the name of its discount.</summary>
+    public static readonly Dictionary<string, string> DiscountCodes = new(StringComparer.OrdinalIgnoreCase)
+    {
+        ["WELCOME10"] = "Welcome: 10% off for 3 months",
+    };
 
     public static List<StockTemplateDto> StockTemplates()
     {
