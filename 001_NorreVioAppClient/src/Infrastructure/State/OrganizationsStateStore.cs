@@ -108,9 +108,9 @@ public class OrganizationsStateStore
     {
         await Task.CompletedTask;
 
-        // Dropping the entry makes the next BumpAppliedDiscounts fetch again. Nothing here fetches
-        // it, so until someone bumps, AppliedDiscountsFor returns an empty list.
+        // Dropping the entry makes this bump fetch again; the fetch raises OrganizationDiscountsChanged.
         _appliedDiscountsByOrganization.TryRemove(e.OrganizationId, out _);
+        BumpAppliedDiscounts(e.OrganizationId);
         // Organization also bumps a fetch for an unknown id. If it isn't loaded yet, no discounts
         // event is raised.
         var organization = Organization(e.OrganizationId);
@@ -135,10 +135,11 @@ public class OrganizationsStateStore
     {
         await Task.CompletedTask;
 
+        Apply(e.Organization);
         // Usage is dropped and replaced when the standing fetch returns, because that response
-        // carries both values.
+        // carries both values. Standing is removed first, so this bump fetches again.
         _planUsageByOrganization.TryRemove(e.OrganizationId, out _);
-        // Standing is not removed first, so this bump finds the old entry and skips the fetch.
+        _standingsByOrganization.TryRemove(e.OrganizationId, out _);
         BumpStandings(e.OrganizationId);
 
         RaiseStateHasChanged();
@@ -341,6 +342,7 @@ public class OrganizationsStateStore
         var response = await _apiClient.Request(request, cancellationToken: cancellationToken);
 
         _appliedDiscountsByOrganization[organizationId] = response.Discounts;
+        if (_organizations.TryGetValue(organizationId, out var organization)) OrganizationDiscountsChanged?.Invoke(organization);
 
         RaiseStateHasChanged();
     }
