@@ -21,6 +21,7 @@ builder.Logging.AddFilter("Microsoft.AspNetCore.DataProtection", LogLevel.Error)
 
 var handlers = new Handlers();
 AccountHandlers.Register(handlers);
+ProfileHandlers.Register(handlers);
 
 builder.Services.AddSingleton<Tokens>();
 builder.Services.AddSingleton<State>();

@@ -25,6 +25,7 @@ public sealed class State
     public List<SignatureReadDto> Signatures { get; } = [];
     public List<CustomTemplateDto> CustomTemplates { get; } = [];
     public List<Invitation> Invitations { get; } = [];
+    public Dictionary<Guid, bool> ReceivesMarketingEmails { get; } = [];
     public List<StockTemplateDto> StockTemplates { get; } = Seed.StockTemplates();
     public List<PlanDto> Plans { get; } = Seed.Plans();
 
