@@ -20,9 +20,13 @@ public static class ProfileHandlers
         {
             var me = c.Me;
             if (r.PersonId != me.PersonId) throw ApiProblem.Forbidden("You can only change your own details.");
+            // The personal organisation is named after its person (what the Header shows) while it keeps that name.
+            var personal = c.State.Organization(me.PersonalOrganizationId);
+            if (personal.Name == $"{me.GivenName} {me.FamilyName}") personal.Name = $"{r.Person.GivenName} {r.Person.FamilyName}";
             (me.GivenName, me.FamilyName) = (r.Person.GivenName, r.Person.FamilyName);
             (me.PhoneNumber, me.ProfilePictureUrl) = (r.Person.PhoneNumber, r.Person.ProfilePictureUrl);
             c.Publish(new PersonChangedEventV1(me));
+            c.Publish(new OrganizationChangedEventV1(personal));
             return new UpdatePersonResponseV1();
         })
         .Register((Call c, RegisterEmailAddressCommandV1 r) =>
