@@ -153,6 +153,10 @@ public class Header : SafeComponentBase
             () => SignatureStateStore.StateHasChanged -= OnStoreChanged);
 
         DoNowThen.UndoOnDispose(
+            () => NotificationsStateStore.StateHasChanged += OnStoreChanged,
+            () => NotificationsStateStore.StateHasChanged -= OnStoreChanged);
+
+        DoNowThen.UndoOnDispose(
             () => OrganizationsStateStore.OrganizationMembershipChanged += OnOrganizationMembershipChanged,
             () => OrganizationsStateStore.OrganizationMembershipChanged -= OnOrganizationMembershipChanged);
     }

@@ -11,6 +11,9 @@ public class NotificationsStateStore : StateStoreBase
         : base(args)
     {
         _invitationsStateStore = invitationsStateStore;
+        DoNowThen.UndoOnDispose(
+            () => _invitationsStateStore.StateHasChanged += RaiseStateHasChanged,
+            () => _invitationsStateStore.StateHasChanged -= RaiseStateHasChanged);
     }
 
     /// <summary>

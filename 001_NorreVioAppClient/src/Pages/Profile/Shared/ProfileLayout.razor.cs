@@ -25,8 +25,7 @@ public class ProfileLayout : SafeLayoutComponentBase
     public PersonReadDto Person => LoggedInPersonStateStore.LoggedInPerson;
 
     /// <summary>
-    /// This is read again on every render, so the badge follows the store without a subscription of
-    /// its own.
+    /// This is read again on every render; the layout re-renders when the invitations store changes.
     /// </summary>
     private int PendingInvitationCount
     {
@@ -43,7 +42,13 @@ public class ProfileLayout : SafeLayoutComponentBase
             .UndoOnDispose(
                 () => LoggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged,
                 () => LoggedInPersonStateStore.LoggedInPersonChanged -= OnLoggedInPersonChanged);
+        DoNowThen
+            .UndoOnDispose(
+                () => InvitationsStateStore.StateHasChanged += OnInvitationsChanged,
+                () => InvitationsStateStore.StateHasChanged -= OnInvitationsChanged);
     }
+
+    private void OnInvitationsChanged() => InvokeAsync(StateHasChanged);
     
     /// <summary>
     /// The person is re-read from the store at render time, so the argument is not used; the
