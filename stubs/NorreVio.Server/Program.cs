@@ -22,6 +22,7 @@ builder.Logging.AddFilter("Microsoft.AspNetCore.DataProtection", LogLevel.Error)
 var handlers = new Handlers();
 AccountHandlers.Register(handlers);
 BillingHandlers.Register(handlers);
+ProfileHandlers.Register(handlers);
 
 builder.Services.AddSingleton<Tokens>();
 builder.Services.AddSingleton<State>();
