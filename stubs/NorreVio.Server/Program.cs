@@ -23,6 +23,8 @@ var handlers = new Handlers();
 AccountHandlers.Register(handlers);
 BillingHandlers.Register(handlers);
 ProfileHandlers.Register(handlers);
+SignatureHandlers.Register(handlers);
+TemplateHandlers.Register(handlers);
 
 builder.Services.AddSingleton<Tokens>();
 builder.Services.AddSingleton<State>();
