@@ -21,7 +21,11 @@ builder.Logging.AddFilter("Microsoft.AspNetCore.DataProtection", LogLevel.Error)
 
 var handlers = new Handlers();
 AccountHandlers.Register(handlers);
+BillingHandlers.Register(handlers);
 OrganizationHandlers.Register(handlers);
+ProfileHandlers.Register(handlers);
+SignatureHandlers.Register(handlers);
+TemplateHandlers.Register(handlers);
 
 builder.Services.AddSingleton<Tokens>();
 builder.Services.AddSingleton<State>();
