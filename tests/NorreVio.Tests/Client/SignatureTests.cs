@@ -1,9 +1,7 @@
-using Blazored.Modal;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using NorreVio.Api.Contracts.Extensions;
-using NorreVio.Api.Contracts.Person;
 using NorreVio.Api.Contracts.Person.Signatures;
 using NorreVio.Api.Contracts.Templates;
 using NorreVio.App.Client.CascadingValueProviders;
@@ -66,33 +64,29 @@ public class SignatureTests
     }
 
     [Fact]
-    public async Task Moving_a_signature_to_an_organisations_address_asks_first_and_then_takes_its_default_template()
+    public async Task Editing_saves_another_template_and_changed_fields_then_returns_where_it_was_opened_from()
     {
         await using var client = new ClientHarness();
         client.Stock("Classic");
-        var acme = client.NewOrganization(Guid.NewGuid(), "Acme");
         var compact = client.Stock("Compact");
-        acme.DefaultTemplateId = compact.Id;
-        var acmeAddress = new EmailAddressDto(Guid.NewGuid(), "susan@acme.example", acme.Id, false);
-        client.Person.EmailAddresses = [.. client.Person.EmailAddresses, acmeAddress];
         var signature = client.Signature("Work");
         client.Api.On<UpdateSignatureCommandV1>(c => new UpdateSignatureResponseV1());
         await Start(client);
         await SignaturesLoaded(client);
-        var page = client.Render<CascadingBlazoredModal>(p => p.AddChildContent<Edit>(e => e
-            .Add(x => x.PersonId, client.Person.PersonId).Add(x => x.SignatureId, signature.Id)));
-        page.WaitForElement("#emailAddress");
-        await Settled(page);
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+        var list = $"person/{client.Person.PersonId}/signatures";
+        navigation.NavigateTo($"{list}/{signature.Id}/edit?RedirectUrl=%2F{Uri.EscapeDataString(list)}");
+        var page = client.Render<Edit>(p => p.Add(x => x.PersonId, client.Person.PersonId).Add(x => x.SignatureId, signature.Id));
 
-        var choosing = page.Find("#emailAddress").ChangeAsync(new ChangeEventArgs { Value = acmeAddress.Id.ToString() });
-        page.WaitForAssertion(() => Assert.Contains("belongs to Acme", page.Find(".blazored-modal").TextContent));
-        page.WaitForAssertion(() => page.FindAll("button").Single(b => b.TextContent == "Move to Acme").Click());
-        await choosing;
+        page.WaitForAssertion(() => page.Find("#template").Click());
+        page.WaitForAssertion(() => page.FindAll("[role=option]").Single(o => o.TextContent.Contains("Compact")).MouseDown());
+        page.WaitForAssertion(() => page.Find("#PositionTitle").Change("Lead"));
         page.WaitForAssertion(() => page.Find("form").Submit());
 
         page.WaitForState(() => client.Api.SentOf<UpdateSignatureCommandV1>().Any());
         var sent = client.Api.SentOf<UpdateSignatureCommandV1>().Single().Signature;
-        Assert.Equal((acmeAddress.Id, compact.Id, "susan@acme.example"), (sent.EmailAddressId, sent.TemplateId, sent.Fields["EmailAddress"]));
+        Assert.Equal((signature.Id, "work", compact.Id, "Lead"), (sent.Id, sent.Slug, sent.TemplateId, sent.Fields["PositionTitle"]));
+        Assert.EndsWith(list, navigation.Uri);
     }
 
     [Fact]
