@@ -50,7 +50,7 @@ public class SignatureTests
         page.WaitForAssertion(() => Assert.Contains("<b>Susan Chandler</b>", page.Find("iframe").GetAttribute("srcdoc")));
         await Settled(page);
 
-        page.Find("form").Submit();
+        page.WaitForAssertion(() => page.Find("form").Submit());
         Assert.Empty(client.Api.SentOf<CreateSignatureCommandV1>());
         page.WaitForAssertion(() => page.Find("#name").Change("Work Mail"));
         page.WaitForAssertion(() => page.Find("#description").Change("For work"));
