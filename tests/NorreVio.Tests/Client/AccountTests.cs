@@ -108,6 +108,9 @@ public class AccountTests
         await using var client = new ClientHarness();
         client.Start();
         var navigation = client.Services.GetRequiredService<NavigationManager>();
+        var signatures = client.Services.GetRequiredService<SignatureStateStore>();
+        var loggedIn = client.Services.GetRequiredService<LoggedInPersonStateStore>();
+        await WaitFor(() => loggedIn.LoggedInPersonId != Guid.Empty && signatures.HasLoadedSignaturesFor(loggedIn.LoggedInPersonId));
 
         var dashboard = client.Render<Dashboard>();
 

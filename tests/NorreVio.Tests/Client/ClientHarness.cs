@@ -31,6 +31,9 @@ using NorreVio.Common.Configuration;
 using NorreVio.Common.SignatureHtmlGeneration;
 using Serilog;
 
+// The client's stores load on background tasks; run one test at a time so none starves another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace NorreVio.Tests.Client;
 
 /// <summary>
@@ -52,6 +55,7 @@ public sealed class ClientHarness : BunitContext
     public ClientHarness(bool signedIn = true)
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         var personId = Guid.NewGuid();
         Person = new PersonReadDto(personId, "Susan", "Chandler",
             [new EmailAddressDto(Guid.NewGuid(), "susan@example.com", personId, true)], Guid.NewGuid())
@@ -112,9 +116,15 @@ public sealed class ClientHarness : BunitContext
     }
 
     /// <summary>
-    /// Resolves every state store, as Program.Main does before the first render.
+    /// Resolves every state store, as Program.Main does before the first render. The browser runs
+    /// no store's loading until every store is built and listening; the API waits until then here.
     /// </summary>
-    public void Start() => Services.ActivateRequiredServices();
+    public void Start()
+    {
+        var release = Api.Hold();
+        Services.ActivateRequiredServices();
+        release();
+    }
 
     /// <summary>
     /// Hands an event to every state store that observes its type, as SignalRMessagePump does.
@@ -188,12 +198,22 @@ public sealed class FakeApiClient : IApiClient
     public event Func<HttpRequestMessage, CancellationToken, Task>? OnBeforeHttpRequest { add { } remove { } }
     public event Func<HttpResponseMessage, CancellationToken, Task>? OnAfterHttpResponse { add { } remove { } }
 
-    private Task<TResponse> Answer<TResponse>(object request)
+    private Task _open = Task.CompletedTask;
+
+    public Action Hold()
     {
+        var gate = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        _open = gate.Task;
+        return () => gate.SetResult();
+    }
+
+    private async Task<TResponse> Answer<TResponse>(object request)
+    {
+        await _open;
         lock (Sent) Sent.Add(request);
         if (!_answers.TryGetValue(request.GetType(), out var answer))
             throw new UserErrorApiClientException(new ProblemDetails("Not found", "Not found", 404,
                 $"No answer for {request.GetType().Name}", string.Empty, new Dictionary<string, object>()), string.Empty);
-        return Task.FromResult((TResponse)answer(request));
+        return (TResponse)answer(request);
     }
 }
