@@ -12,6 +12,7 @@ using NorreVio.App.Client.Pages.Profile;
 using NorreVio.App.Client.Pages.Profile.Shared;
 using NorreVio.App.Client.Shared;
 using NorreVio.Tests.Client;
+using static NorreVio.Tests.Client.ClientHarness;
 
 namespace NorreVio.Tests;
 
@@ -166,18 +167,5 @@ public class ProfileTests
         await On(page, "form", e => e.Submit());
 
         Assert.Single(client.Api.SentOf<DeletePersonCommandV1>());
-    }
-
-    /// <summary>Acts on an element once it shows, on the renderer's own thread so no render comes between.</summary>
-    private static async Task On<T>(IRenderedComponent<T> page, string selector, Action<AngleSharp.Dom.IElement> act) where T : IComponent
-    {
-        page.WaitForElement(selector);
-        await page.InvokeAsync(() => act(page.Find(selector)));
-    }
-
-    private static async Task WaitFor(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
-        Assert.True(condition());
     }
 }

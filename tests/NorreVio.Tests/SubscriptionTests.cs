@@ -16,6 +16,7 @@ using NorreVio.App.Client.Pages.Organizations.Subscriptions;
 using NorreVio.App.Client.Services.Alerts;
 using NorreVio.App.Client.Services.Plans;
 using NorreVio.Tests.Client;
+using static NorreVio.Tests.Client.ClientHarness;
 
 namespace NorreVio.Tests;
 
@@ -149,24 +150,11 @@ public class SubscriptionTests
     /// <summary>The response's constructor is protected; the client only reads it.</summary>
     private sealed class DiscountsResponse : FetchAppliedDiscountsResponseV1;
 
-    /// <summary>Acts on an element once it shows, on the renderer's own thread so no render comes between.</summary>
-    private static async Task On<T>(IRenderedComponent<T> page, string selector, Action<AngleSharp.Dom.IElement> act) where T : IComponent
-    {
-        page.WaitForElement(selector);
-        await page.InvokeAsync(() => act(page.Find(selector)));
-    }
-
     /// <summary>Waits for the store, then renders the page as the store's event would in the browser.</summary>
     private static async Task Settle<T>(IRenderedComponent<T> page, Func<bool> condition) where T : class, IComponent
     {
         await WaitFor(condition);
         var component = page.Instance as Subscription ?? page.FindComponents<Subscription>().FirstOrDefault()?.Instance ?? (object)page.Instance;
         await page.InvokeAsync(() => typeof(ComponentBase).GetMethod("StateHasChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(component, null));
-    }
-
-    private static async Task WaitFor(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
-        Assert.True(condition());
     }
 }

@@ -15,6 +15,7 @@ using NorreVio.App.Client.Pages.Account;
 using NorreVio.App.Client.Shared;
 using Serilog.Events;
 using Serilog.Parsing;
+using static NorreVio.Tests.Client.ClientHarness;
 
 namespace NorreVio.Tests.Client;
 
@@ -91,11 +92,18 @@ public class AccountTests
     public async Task A_person_changed_event_updates_the_signed_in_person_without_a_reload()
     {
         await using var client = new ClientHarness();
+        var applied = 0;
+        client.Services.GetRequiredService<PersonStateStore>().PersonChanged += _ => Interlocked.Increment(ref applied);
         client.Start();
         var store = client.Services.GetRequiredService<LoggedInPersonStateStore>();
-        await WaitFor(() => store.LoggedInPerson != null);
+        // Every read that carries the person has been applied, so none lands after the event.
+        await WaitFor(() => store.LoggedInPerson != null && applied == client.Api.SentOf<FetchPersonRequestV1>().Count
+            + client.Api.SentOf<FetchPeopleRequestV1>().Count(r => r.PersonIds.Contains(client.Person.PersonId)));
         var changed = new PersonReadDto(client.Person.PersonId, "Sue", "Chandler", client.Person.EmailAddresses,
             client.Person.PersonalOrganizationId);
+        // The API now holds the change too, as it does when it sends the event.
+        client.Api.On<FetchPersonRequestV1>(r => new FetchPersonResponseV1(changed))
+            .On<FetchPeopleRequestV1>(r => new FetchPeopleResponseV1([changed]));
 
         await client.Publish(new PersonChangedEventV1(changed));
 
@@ -154,11 +162,5 @@ public class AccountTests
     private sealed class Capture(LogEvent expected) : Serilog.Core.ILogEventSink
     {
         public void Emit(LogEvent logEvent) => Assert.Same(expected, logEvent);
-    }
-
-    private static async Task WaitFor(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
-        Assert.True(condition());
     }
 }

@@ -127,6 +127,23 @@ public sealed class ClientHarness : BunitContext
     }
 
     /// <summary>
+    /// Waits up to five seconds for what the stores' background loading makes true.
+    /// </summary>
+    public static async Task WaitFor(Func<bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
+        Assert.True(condition());
+    }
+
+    /// <summary>Acts on an element once it shows, on the renderer's own thread so no render comes between.</summary>
+    public static async Task On<T>(IRenderedComponent<T> page, string selector, Action<AngleSharp.Dom.IElement> act)
+        where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        page.WaitForElement(selector);
+        await page.InvokeAsync(() => act(page.Find(selector)));
+    }
+
+    /// <summary>
     /// Hands an event to every state store that observes its type, as SignalRMessagePump does.
     /// </summary>
     public async Task Publish<TEvent>(TEvent e) where TEvent : IEvent
@@ -139,7 +156,7 @@ public sealed class ClientHarness : BunitContext
     private void AnswerSignInReads()
     {
         Api.On<FetchPersonRequestV1>(r => new FetchPersonResponseV1(Person));
-        Api.On<FetchPeopleRequestV1>(r => new FetchPeopleResponseV1([Person]));
+        Api.On<FetchPeopleRequestV1>(r => new FetchPeopleResponseV1(r.PersonIds.Contains(Person.PersonId) ? [Person] : []));
         Api.On<FetchOrganizationsRequestV1>(r => new FetchOrganizationsResponseV1(Organizations.ToArray()));
         Api.On<FetchOrganizationRequestV1>(r => new FetchOrganizationResponseV1(Organizations.Single(o => o.Id == r.OrganizationId)));
         Api.On<FetchOrganizationMembershipsRequestV1>(r =>
@@ -187,7 +204,10 @@ public sealed class FakeApiClient : IApiClient
         return this;
     }
 
-    public IEnumerable<T> SentOf<T>() => Sent.OfType<T>();
+    public IReadOnlyCollection<T> SentOf<T>()
+    {
+        lock (Sent) return Sent.OfType<T>().ToArray();
+    }
 
     public Task<TResponse> Do<TCommand, TResponse>(ICommand<TCommand, TResponse> command, CancellationToken cancellationToken = default)
         where TCommand : ICommand<TCommand, TResponse> where TResponse : IResponse => Answer<TResponse>(command);

@@ -31,6 +31,7 @@ using DomainNameList = NorreVio.App.Client.Pages.Organizations.DomainNames.List;
 using MemberList = NorreVio.App.Client.Pages.Organizations.Members.List;
 using Invite = NorreVio.App.Client.Pages.Organizations.Members.Invitations.Invite;
 using TemplateList = NorreVio.App.Client.Pages.Organizations.Templates.List;
+using static NorreVio.Tests.Client.ClientHarness;
 
 namespace NorreVio.Tests.Client;
 
@@ -288,18 +289,5 @@ public class OrganizationTests
 
         Assert.Same(signature, saved);
         Assert.Equal((work.Id, _stock.Id, "susan@acme.example"), (saved!.EmailAddressId, saved.TemplateId, saved.Fields["EmailAddress"]));
-    }
-
-    /// <summary>Acts on an element once it shows, on the renderer's own thread so no render comes between.</summary>
-    private static async Task On<T>(IRenderedComponent<T> page, string selector, Action<AngleSharp.Dom.IElement> act) where T : IComponent
-    {
-        page.WaitForElement(selector);
-        await page.InvokeAsync(() => act(page.Find(selector)));
-    }
-
-    private static async Task WaitFor(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
-        Assert.True(condition());
     }
 }

@@ -7,6 +7,7 @@ using NorreVio.Api.Contracts.Templates;
 using NorreVio.App.Client.CascadingValueProviders;
 using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Pages.Signatures;
+using static NorreVio.Tests.Client.ClientHarness;
 
 namespace NorreVio.Tests.Client;
 
@@ -129,8 +130,7 @@ public class SignatureTests
     }
 
     /// <summary>
-    /// Starts the stores, with the route's person id being the signed-in person's. The signature
-    /// store comes first so it hears the person arrive, which test threads may otherwise outrun.
+    /// Starts the stores, with the route's person id being the signed-in person's.
     /// </summary>
     internal static async Task Start(ClientHarness client)
     {
@@ -147,12 +147,6 @@ public class SignatureTests
     internal static async Task Settled<T>(IRenderedComponent<T> page) where T : IComponent
     {
         for (var (i, count) = (0, -1); i < 40 && count != page.RenderCount; i++, await Task.Delay(100)) count = page.RenderCount;
-    }
-
-    internal static async Task WaitFor(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(50);
-        Assert.True(condition());
     }
 }
 

@@ -6,6 +6,7 @@ using NorreVio.Api.Contracts.Templates;
 using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Pages.Templates;
 using static NorreVio.Tests.Client.SignatureTests;
+using static NorreVio.Tests.Client.ClientHarness;
 
 namespace NorreVio.Tests.Client;
 
