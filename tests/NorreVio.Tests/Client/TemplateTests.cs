@@ -121,7 +121,9 @@ public class TemplateTests
     {
         await Start(client);
         var templates = client.Services.GetRequiredService<TemplatesStateStore>();
-        await WaitFor(() => templates.HasLoadedCustomTemplatesForPerson(client.Person.PersonId) && templates.StockTemplates.Any());
+        // Reads the person's templates as the pages do, which asks for them if nothing has yet.
+        await WaitFor(() => templates.ForPerson(client.Person.PersonId) != null
+            && templates.HasLoadedCustomTemplatesForPerson(client.Person.PersonId) && templates.StockTemplates.Any());
     }
 }
 
