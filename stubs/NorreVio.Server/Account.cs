@@ -1,4 +1,4 @@
-// Stand-in of NorreVio's back end: its tokens, its sign-in page and its legal pages. Tokens are JWTs signed with a
+// Stand-in of NorreVio's back end: its tokens, its sign-in page and its website's pages. Tokens are JWTs signed with a
 // key made for this run; the auth token and the refresh token carry the person's id (ClaimTypes.Sid)
 // and addresses (ClaimTypes.Email), and the sign-in page writes them into the cookies the client's
 // AuthTokenProvider reads.
@@ -12,6 +12,7 @@ using NorreVio.Api.Contracts.Person;
 using NorreVio.Common;
 using NorreVio.Common.Routes.App.Account;
 using NorreVio.Common.Routes.App.Legal;
+using NorreVio.Common.Routes.Client.Pages;
 
 namespace NorreVio.Server;
 
@@ -150,15 +151,17 @@ public static class SignInPage
 }
 
 /// <summary>
-/// The legal pages of the back end's website, which the client links to and embeds (the accept-terms
-/// pages show TermsOfServiceEmbedRoute in an iframe). The stand-in holds no legal text.
+/// The pages of the back end's website that the client links to: the home page (IndexRoute, where
+/// deleting an account lands), pricing, and the legal pages, which it also embeds (the accept-terms
+/// pages show TermsOfServiceEmbedRoute in an iframe). The stand-in holds none of their text.
 /// </summary>
-public static class LegalPages
+public static class WebsitePages
 {
     public static void Map(WebApplication app)
     {
         (string Template, string Title)[] pages =
         [
+            (IndexRoute.Template, "NorreVio"), (PricingRoute.Template, "Pricing"),
             (TermsOfServiceRoute.Template, "Terms of Service"), (TermsOfServiceEmbedRoute.Template, "Terms of Service"),
             (PrivacyRoute.Template, "Privacy Policy"), (GdprRoute.Template, "GDPR"),
             (DataProcessingAgreementRoute.Template, "Data Processing Agreement"),
@@ -169,7 +172,7 @@ public static class LegalPages
                 <html lang="en"><head><meta charset="utf-8"><title>{title} · NorreVio</title></head>
                 <body style="font-family:sans-serif"><h1>{title}</h1>
                 <p>{CompanyInformation.LegalName} (ABN {CompanyInformation.ABN}), published {CompanyInformation.TermsOfServicePublishedAt:yyyy-MM-dd}.</p>
-                <p>This is the stand-in of NorreVio's back end, which does not hold the legal text.</p></body></html>
+                <p>This is the stand-in of NorreVio's back end, which does not hold the website's text.</p></body></html>
                 """, "text/html; charset=utf-8"));
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in of NorreVio's back end, for running the client locally: it serves the built Blazor client,
-// its configuration (/bff/configuration) and log ingestion (/ingest), a sign-in page, the API and the
-// SignalR message bus, with everything held in memory for the run.
+// its configuration (/bff/configuration) and log ingestion (/ingest), a sign-in page, the website's
+// pages, the signatures' pages, images and QR codes, the API and the SignalR message bus, with
+// everything held in memory for the run.
 //   dotnet run --project stubs/NorreVio.Server --urls http://127.0.0.1:5080
 // Settings (environment or command line): Payments:Enabled, Auth:AuthTokenSeconds,
 // Ingest:MinimumLevel (Verbose, Debug, Information, ...; Debug unless set).
@@ -86,7 +87,8 @@ app.MapPost("/ingest", async (HttpContext ctx, IConfiguration configuration) =>
 });
 
 SignInPage.Map(app);
-LegalPages.Map(app);
+WebsitePages.Map(app);
+SignaturePages.Map(app);
 app.MapHub<MessageBusHub>("/hubs/message-bus");
 var operations = Api.Map(app);
 app.MapFallbackToFile("index.html");

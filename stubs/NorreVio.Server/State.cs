@@ -26,6 +26,8 @@ public sealed class State
     public List<CustomTemplateDto> CustomTemplates { get; } = [];
     public List<Invitation> Invitations { get; } = [];
     public Dictionary<Guid, bool> ReceivesMarketingEmails { get; } = [];
+    /// <summary>The registered addresses awaiting verification, by the token of the link mailed for each.</summary>
+    public Dictionary<string, (Guid PersonId, string Address)> VerificationTokens { get; } = [];
     public List<StockTemplateDto> StockTemplates { get; } = Seed.StockTemplates();
     public List<PlanDto> Plans { get; } = Seed.Plans();
     /// <summary>The names of the discounts applied to each organisation.</summary>

@@ -7,9 +7,12 @@ using NorreVio.Api.Contracts.Organizations.Invitations;
 using NorreVio.Api.Contracts.Person;
 using NorreVio.Api.Contracts.Person.ContactPreferences;
 using NorreVio.Api.Contracts.Person.Invitations;
+using NorreVio.Api.Client;
+using NorreVio.Api.Contracts;
 using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Pages.Profile;
 using NorreVio.App.Client.Pages.Profile.Shared;
+using NorreVio.App.Client.Services.Alerts;
 using NorreVio.App.Client.Shared;
 using NorreVio.Tests.Client;
 using static NorreVio.Tests.Client.ClientHarness;
@@ -64,6 +67,27 @@ public class ProfileTests
 
         Assert.Equal((client.Person.PersonId, "sue@home.example.com"), Assert.Single(sent));
         page.WaitForAssertion(() => Assert.Equal("", page.Find("#emailAddress").GetAttribute("value")));
+    }
+
+    [Fact]
+    public async Task A_verification_link_sends_its_token_once_and_goes_on_to_the_addresses_and_a_made_up_one_shows_the_API_message()
+    {
+        await using var client = await Started(new ClientHarness());
+        client.Api.On<VerifyEmailAddressCommandV1>(c => c.EmailAddressVerificationToken == "emailed" ? new VerifyEmailAddressResponseV1()
+            : throw new UserErrorApiClientException(new ProblemDetails("", "This verification link is unknown or has already been used.", 400, "", "", new Dictionary<string, object>()), ""));
+        var alerts = client.Services.GetRequiredService<IAlertCollection>();
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+
+        var page = client.Render<VerifyEmailAddress>(p => p.Add(v => v.EmailAddressVerificationToken, "emailed"));
+        await WaitFor(() => navigation.Uri.EndsWith("/profile/email-addresses"));
+        page.Render(p => p.Add(v => v.EmailAddressVerificationToken, "emailed"));
+        navigation.NavigateTo("/");
+        client.Render<VerifyEmailAddress>(p => p.Add(v => v.EmailAddressVerificationToken, "made-up"));
+        await WaitFor(() => navigation.Uri.EndsWith("/profile/email-addresses"));
+
+        Assert.Equal(["emailed", "made-up"], client.Api.SentOf<VerifyEmailAddressCommandV1>().Select(c => c.EmailAddressVerificationToken));
+        Assert.Equal([(Severity.Information, "Your email address has been verified."), (Severity.Error, "This verification link is unknown or has already been used.")],
+            alerts.Alerts.Select(a => (a.Severity, a.Message.Trim())));
     }
 
     [Fact]

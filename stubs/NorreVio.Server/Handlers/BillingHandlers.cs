@@ -18,7 +18,7 @@ public static class BillingHandlers
             var plan = PlanOf(c.State, organization);
             var usage = new PlanUsageDto(
                 c.State.MemberIdsOf(organization.Id).Count(), plan.AllowsActiveUsers,
-                0, plan.AllowsCustomDomains,
+                organization.DomainNames.Length, plan.AllowsCustomDomains,
                 c.State.CustomTemplates.Count(t => t.OwnerId == organization.Id), plan.AllowsCustomTemplates);
             return new GoodStandingResponseV1(Standing(usage), usage);
         })

@@ -1,7 +1,8 @@
 // Stand-in of NorreVio's back end: the signed-in person's profile and account: details, email
 // addresses, contact preferences, invitations, consolidating another account and deleting the
-// account. Sending mail (verification of a registered address) is a mail service's work and is not
-// done here: a registered address stays unverified, so it never joins the person's addresses.
+// account. Sending mail is a mail service's work and is not done here: registering an address prints
+// the verification link it would have mailed ("[mail] ... verification link ..."), and opening that
+// link (VerifyEmailAddressCommandV1) adds the address to the person.
 using NorreVio.Api.Contracts.EmailAddresses;
 using NorreVio.Api.Contracts.Organizations;
 using NorreVio.Api.Contracts.Organizations.Invitations;
@@ -10,6 +11,7 @@ using NorreVio.Api.Contracts.Person;
 using NorreVio.Api.Contracts.Person.ContactPreferences;
 using NorreVio.Api.Contracts.Person.Organizations;
 using NorreVio.Api.Contracts.Person.Signatures;
+using NorreVio.Common.Routes.Client.Pages.Profile;
 
 namespace NorreVio.Server;
 
@@ -34,8 +36,23 @@ public static class ProfileHandlers
             if (r.PersonId != c.Me.PersonId) throw ApiProblem.Forbidden("You can only register addresses for yourself.");
             if (c.State.PersonByEmail(r.EmailAddress) != null)
                 throw ApiProblem.Invalid(nameof(r.EmailAddress), $"{r.EmailAddress} is already registered.");
-            Console.WriteLine($"[state] {r.EmailAddress} registered for {r.PersonId}; no verification mail sent (mail service not rebuilt)");
+            var token = Guid.NewGuid().ToString("n");
+            c.State.VerificationTokens[token] = (r.PersonId, r.EmailAddress);
+            Console.WriteLine($"[mail] {r.EmailAddress} registered for {r.PersonId}; not mailed (mail service not rebuilt), " +
+                              $"its verification link: {new Uri(c.BaseUri, new VerifyEmailAddressRoute(token).RelativeUri)}");
             return new RegisterEmailAddressResponseV1();
+        })
+        .Register((Call c, VerifyEmailAddressCommandV1 r) =>
+        {
+            if (!c.State.VerificationTokens.Remove(r.EmailAddressVerificationToken, out var registered))
+                throw ApiProblem.Invalid(nameof(r.EmailAddressVerificationToken), "This verification link is unknown or has already been used.");
+            if (c.State.PersonByEmail(registered.Address) != null)
+                throw ApiProblem.Invalid(nameof(r.EmailAddressVerificationToken), $"{registered.Address} is already registered.");
+            var person = c.State.Person(registered.PersonId);
+            var address = new EmailAddressDto(Guid.NewGuid(), registered.Address, person.PersonId, false);
+            person.EmailAddresses = [.. person.EmailAddresses, address];
+            c.Publish(new PersonVerifiedEmailAddressEventV1(person.PersonId, address));
+            return new VerifyEmailAddressResponseV1();
         })
         .Register((Call c, ConvertEmailAddressToSharedMailboxCommandV1 r) =>
         {

@@ -1,5 +1,5 @@
 // Stand-in of NorreVio's back end: a person's signatures (create, update, archive, unarchive,
-// delete). The rendered image (Src) and page (Href) are the renderer's and are not served here.
+// delete). The signature's image (Src) and page (Href) are served by SignaturePages.
 using NorreVio.Api.Contracts.Organizations;
 using NorreVio.Api.Contracts.Person.Signatures;
 using NorreVio.Common.Routes.Api.Signature;
