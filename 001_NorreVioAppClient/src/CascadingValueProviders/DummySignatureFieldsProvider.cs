@@ -23,7 +23,7 @@ public class DummySignatureFieldsProvider : ValueProvider<DummySignatureFields>
     private void ResetValue()
     {
         var organization = _organizationProvider.Value;
-        Value = organization is null
+        Value = organization is null or NullOrganizationDto
             ? new(_signatureDtoDataExtractor.PlaceholderFields())
             : new(_signatureDtoDataExtractor.PlaceholderFieldsForOrganization(organization));
     }

@@ -23,6 +23,9 @@ using NorreVio.App.Client.CascadingValueProviders;
 using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Pages.Organizations;
 using NorreVio.App.Client.Pages.Organizations.BulkUpdates;
+using NorreVio.App.Client.Pages.Organizations.Subscriptions;
+using NorreVio.App.Client.Configuration;
+using NorreVio.Api.Contracts.Organizations.Billing;
 using NorreVio.App.Client.Pages.Organizations.Templates;
 using SignatureEditor = NorreVio.App.Client.Pages.Signatures.SignatureEditor;
 using NorreVio.App.Client.Shared;
@@ -136,6 +139,21 @@ public class OrganizationTests
         saved.FieldDefaults = sent;
         await page.InvokeAsync(() => client.Publish(new OrganizationChangedEventV1(saved)));
         page.WaitForAssertion(() => Assert.Contains("Team member||Acme Widgets", page.Markup));
+    }
+
+    [Fact]
+    public async Task The_standing_page_shows_the_standing_when_it_arrives_after_the_page_opens()
+    {
+        await using var client = new ClientHarness();
+        client.Services.GetRequiredService<ClientAppSettings>().PaymentsEnabled = true;
+        var organization = await Open(client);
+        client.Api.On<GoodStandingRequestV1>(r => new GoodStandingResponseV1(0.5m, new PlanUsageDto(2, 1, 0, 0, 0, 1)));
+        var release = client.Api.Hold();
+
+        var page = client.Render<Standing>(p => p.Add(s => s.OrganizationId, organization.Id));
+        Assert.Contains("<strong>00%</strong>", page.Markup);
+        release();
+        page.WaitForAssertion(() => Assert.Contains("<strong>50%</strong>", page.Markup));
     }
 
     [Fact]

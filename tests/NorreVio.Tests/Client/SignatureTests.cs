@@ -2,6 +2,8 @@ using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using NorreVio.Api.Contracts.Extensions;
+using NorreVio.Api.Contracts.Organizations.Templates;
+using NorreVio.Api.Contracts.Person;
 using NorreVio.Api.Contracts.Person.Signatures;
 using NorreVio.Api.Contracts.Templates;
 using NorreVio.App.Client.CascadingValueProviders;
@@ -88,6 +90,26 @@ public class SignatureTests
         var sent = client.Api.SentOf<UpdateSignatureCommandV1>().Single().Signature;
         Assert.Equal((signature.Id, "work", compact.Id, "Lead"), (sent.Id, sent.Slug, sent.TemplateId, sent.Fields["PositionTitle"]));
         Assert.EndsWith(list, navigation.Uri);
+    }
+
+    [Fact]
+    public async Task Editing_a_signature_on_its_organisations_own_template_loads_that_template_for_the_form_and_preview()
+    {
+        await using var client = new ClientHarness();
+        client.Stock("Classic");
+        var organization = client.NewOrganization(Guid.NewGuid(), "Acme Widgets");
+        var brand = new CustomTemplateDto(Guid.NewGuid(), "Brand", "Ours.", "<p>Brand of {{ GivenName }}</p>", organization.Id);
+        client.CustomTemplates.Add(brand);
+        var work = new EmailAddressDto(Guid.NewGuid(), "susan@acme.example", organization.Id, false);
+        client.Person.EmailAddresses = [.. client.Person.EmailAddresses, work];
+        var signature = client.Signature("Work");
+        (signature.EmailAddressId, signature.TemplateId) = (work.Id, brand.Id);
+        await Start(client);
+        await SignaturesLoaded(client);
+
+        var page = client.Render<Edit>(p => p.Add(x => x.PersonId, client.Person.PersonId).Add(x => x.SignatureId, signature.Id));
+        page.WaitForAssertion(() => Assert.Contains("<p>Brand of Susan</p>", page.Find("iframe").GetAttribute("srcdoc")));
+        Assert.Equal("Work", page.Find("#name").GetAttribute("value"));
     }
 
     [Fact]

@@ -23,6 +23,7 @@ public class TemplateTests
         var page = client.Render<List>(p => p.Add(x => x.PersonId, client.Person.PersonId));
 
         page.WaitForAssertion(() => Assert.Contains("Classic stock", page.Markup));
+        Assert.Contains(page.FindAll("iframe"), f => f.GetAttribute("srcdoc")!.Contains("<b>Susan Chandler</b>"));
         Assert.Contains("Mine custom", page.Markup);
         Assert.Contains(page.FindAll("a"), a => a.GetAttribute("href")!.Contains($"{classic.Id}/clone"));
         Assert.Equal([$"customers/{client.Person.PersonId}/templates/{mine.Id}/edit"],

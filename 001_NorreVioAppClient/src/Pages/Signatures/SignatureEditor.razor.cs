@@ -82,6 +82,8 @@ public partial class SignatureEditor : SafeComponentBase
     {
         get
         {
+            // An organisation's own templates load only when asked for, so they are asked for here.
+            if (EmailAddress is { } emailAddress && IsOrganizationOwned(emailAddress)) TemplatesStateStore.BumpOrganization(emailAddress.OwnedBy);
             return TemplatesStateStore.Template(EditModel.TemplateId);
         }
     }
@@ -321,9 +323,10 @@ public partial class SignatureEditor : SafeComponentBase
 
     private void OnCustomTemplateChanged(CustomTemplateDto template)
     {
-        // Only changes to the person's own custom templates cause a re-render.
-        if (template.OwnerId != Person?.PersonId) return;
-        StateHasChanged();
+        // Changes to the person's own custom templates, to those of the address's organisation
+        // and to the template shown cause a re-render.
+        if (template.OwnerId != Person?.PersonId && template.OwnerId != EmailAddress?.OwnedBy && template.Id != EditModel.TemplateId) return;
+        InvokeAsync(StateHasChanged);
     }
 
     /// <summary>

@@ -46,6 +46,11 @@ public partial class Standing : SafeComponentBase
             () => { OrganizationProvider.ValueChanged -= OnOrganizationChanged; }
         );
 
+        DoNowThen.UndoOnDispose(
+            () => OrganizationsStateStore.OrganizationStandingChanged += OnOrganizationStandingChanged,
+            () => OrganizationsStateStore.OrganizationStandingChanged -= OnOrganizationStandingChanged
+        );
+
         // Asks the store to refresh this organisation's standing every time the page initialises.
         OrganizationsStateStore.BumpStandings(OrganizationId);
     }
@@ -56,5 +61,14 @@ public partial class Standing : SafeComponentBase
     private void OnOrganizationChanged(OrganizationReadDto organization)
     {
         StateHasChanged();
+    }
+
+    /// <summary>
+    /// Re-renders when this organisation's standing arrives; the event fires for every organisation.
+    /// </summary>
+    private void OnOrganizationStandingChanged(Guid organizationId, PlanUsageDto planUsage, decimal standing)
+    {
+        if (organizationId != OrganizationId) return;
+        InvokeAsync(StateHasChanged);
     }
 }
