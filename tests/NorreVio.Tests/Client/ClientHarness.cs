@@ -99,6 +99,7 @@ public sealed class ClientHarness : BunitContext
             authorization.SetClaims(new Claim(ClaimTypes.Sid, personId.ToString()),
                 new Claim(ClaimTypes.Email, "susan@example.com"));
         }
+        Api.Browser = Renderer.Dispatcher.InvokeAsync(() => SynchronizationContext.Current!).Result;
     }
 
     public OrganizationReadDto NewOrganization(Guid id, string name)
@@ -144,14 +145,15 @@ public sealed class ClientHarness : BunitContext
     }
 
     /// <summary>
-    /// Hands an event to every state store that observes its type, as SignalRMessagePump does.
+    /// Hands an event to every state store that observes its type on the browser's thread, as
+    /// SignalRMessagePump does.
     /// </summary>
-    public async Task Publish<TEvent>(TEvent e) where TEvent : IEvent
+    public Task Publish<TEvent>(TEvent e) where TEvent : IEvent => Renderer.Dispatcher.InvokeAsync(async () =>
     {
         foreach (var type in StateStoresModule.StateStoreTypes)
             if (Services.GetRequiredService(type) is IObserveEvent<TEvent> observer)
                 await observer.Apply(e, CancellationToken.None);
-    }
+    });
 
     private void AnswerSignInReads()
     {
@@ -227,9 +229,24 @@ public sealed class FakeApiClient : IApiClient
         return () => gate.SetResult();
     }
 
-    private async Task<TResponse> Answer<TResponse>(object request)
+    /// <summary>
+    /// The renderer's synchronization context: the browser's one thread. A store that asks from the
+    /// thread pool gets its answer later on it, as the browser's HTTP answers come, and continues there,
+    /// so answers, store events and the renders they cause come one at a time and in order.
+    /// </summary>
+    public SynchronizationContext? Browser { get; set; }
+
+    private Task<TResponse> Answer<TResponse>(object request)
+    {
+        var fromPool = SynchronizationContext.Current == null && Browser != null;
+        if (fromPool) SynchronizationContext.SetSynchronizationContext(Browser);
+        return Answered<TResponse>(request, fromPool);
+    }
+
+    private async Task<TResponse> Answered<TResponse>(object request, bool later)
     {
         await _open;
+        if (later) await Task.Yield();
         lock (Sent) Sent.Add(request);
         if (!_answers.TryGetValue(request.GetType(), out var answer))
             throw new UserErrorApiClientException(new ProblemDetails("Not found", "Not found", 404,

@@ -326,7 +326,7 @@ public partial class SignatureEditor : SafeComponentBase
         // Changes to the person's own custom templates, to those of the address's organisation
         // and to the template shown cause a re-render.
         if (template.OwnerId != Person?.PersonId && template.OwnerId != EmailAddress?.OwnedBy && template.Id != EditModel.TemplateId) return;
-        InvokeAsync(StateHasChanged);
+        StateHasChanged();
     }
 
     /// <summary>

@@ -69,6 +69,6 @@ public partial class Standing : SafeComponentBase
     private void OnOrganizationStandingChanged(Guid organizationId, PlanUsageDto planUsage, decimal standing)
     {
         if (organizationId != OrganizationId) return;
-        InvokeAsync(StateHasChanged);
+        StateHasChanged();
     }
 }
