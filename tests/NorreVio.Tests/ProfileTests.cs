@@ -101,7 +101,7 @@ public class ProfileTests
         await On(page, "button.btn-primary", e => e.Click());
         Assert.Equal(address.Id, Assert.Single(client.Api.SentOf<ConvertEmailAddressToIndividualMailboxCommandV1>()).EmailAddressId);
         address.IsSharedMailbox = false;
-        await page.InvokeAsync(() => client.Publish(new PersonChangedEventV1(client.Person)));
+        await client.Publish(new PersonChangedEventV1(client.Person));
 
         page.WaitForAssertion(() => Assert.Equal("Convert to shared mailbox", page.Find("button.btn-primary").TextContent));
     }
@@ -155,7 +155,7 @@ public class ProfileTests
         var invitation = new InvitationReadDto(Guid.NewGuid(), Guid.NewGuid(), "Acme Widgets", OrganizationMembershipRole.Member, "Bob Boss");
         client.Api.On<PendingInvitationsRequestV1>(r => new PendingInvitationsResponseV1([invitation]));
 
-        await header.InvokeAsync(() => client.Publish(new InvitationIssuedEventV1(invitation)));
+        await client.Publish(new InvitationIssuedEventV1(invitation));
 
         header.WaitForAssertion(() => Assert.Equal(["1", "1", "1"], header.FindAll(".badge").Select(b => b.TextContent)));
     }

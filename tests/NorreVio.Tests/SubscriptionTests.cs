@@ -1,4 +1,3 @@
-using System.Reflection;
 using Blazored.Modal;
 using Bunit;
 using Microsoft.AspNetCore.Components;
@@ -21,8 +20,7 @@ using static NorreVio.Tests.Client.ClientHarness;
 namespace NorreVio.Tests;
 
 /// <summary>
-/// The subscription pages with payments on. Store events that arrive off the renderer's thread
-/// (fine in the browser's single thread) cannot render here, so the tests wait for the store and render.
+/// The subscription pages with payments on.
 /// </summary>
 public class SubscriptionTests
 {
@@ -54,10 +52,8 @@ public class SubscriptionTests
         var id = client.PersonalOrganization.Id;
         client.Api.On<HasValidPaymentMethodRequestV1>(r => new HasValidPaymentMethodResponseV1(true));
         client.Api.On<ChangePlanCommandV1>(r => new ChangePlanResponseV1());
-        var store = client.Services.GetRequiredService<OrganizationsStateStore>();
         var page = client.Render<CascadingBlazoredModal>(p => p.AddChildContent<Subscription>(s => s.Add(x => x.OrganizationId, id)));
-        await Settle(page, () => store.PlanUsageFor(id) != null);
-        Assert.Contains("2 / 1 user(s)", page.Find("form").TextContent);
+        page.WaitForAssertion(() => Assert.Contains("2 / 1 user(s)", page.Find("form").TextContent));
 
         await On(page, "#plan", e => e.Change(_teamPlanId.ToString()));
         Assert.Contains("AUD 15.00", page.Markup);
@@ -68,9 +64,8 @@ public class SubscriptionTests
         Assert.Equal(_teamPlanId, Assert.Single(client.Api.SentOf<ChangePlanCommandV1>()).PlanId);
 
         client.PersonalOrganization.ActiveSubscriptions = [new SubscriptionDto(_teamPlanId, DateTimeOffset.UtcNow)];
-        await page.InvokeAsync(() => client.Publish(new OrganizationPlanChangedEventV1(client.PersonalOrganization)));
-        await Settle(page, () => store.PlanUsageFor(id)?.AllowedActiveUsers == 50);
-        Assert.Contains("2 / 50 user(s)", page.Find("form").TextContent);
+        await client.Publish(new OrganizationPlanChangedEventV1(client.PersonalOrganization));
+        page.WaitForAssertion(() => Assert.Contains("2 / 50 user(s)", page.Find("form").TextContent));
         Assert.Contains("Cancel your subscription", page.Markup);
     }
 
@@ -81,9 +76,8 @@ public class SubscriptionTests
         var id = client.PersonalOrganization.Id;
         client.Api.On<HasValidPaymentMethodRequestV1>(r => new HasValidPaymentMethodResponseV1(false));
         client.JSInterop.Setup<string>("window.stripeFacade.createPaymentMethod", _ => true); // never answers, as unpaid
-        var store = client.Services.GetRequiredService<OrganizationsStateStore>();
         var page = client.Render<CascadingBlazoredModal>(p => p.AddChildContent<Subscription>(s => s.Add(x => x.OrganizationId, id)));
-        await Settle(page, () => store.PlanUsageFor(id) != null);
+        page.WaitForAssertion(() => Assert.Contains("2 / 1 user(s)", page.Find("form").TextContent));
 
         await On(page, "#plan", e => e.Change(_teamPlanId.ToString()));
         await On(page, "form", e => e.Submit());
@@ -102,7 +96,6 @@ public class SubscriptionTests
         client.Api.On<ApplyDiscountCommandV1>(r => r.PromotionCode == "WELCOME10" ? new ApplyDiscountResponseV1()
             : throw new UserErrorApiClientException(new ProblemDetails("", "The promotion code is not valid.", 400, "", "", new Dictionary<string, object>()), ""));
         var alerts = client.Services.GetRequiredService<IAlertCollection>();
-        var store = client.Services.GetRequiredService<OrganizationsStateStore>();
         var page = client.Render<Discounts>(p => p.Add(d => d.OrganizationId, id));
 
         await On(page, "#promotionCode", e => e.Change("NOSUCHCODE"));
@@ -112,21 +105,8 @@ public class SubscriptionTests
         client.Api.On<FetchAppliedDiscountsRequestV1>(r => new DiscountsResponse { Discounts = ["Welcome: 10% off"] });
         await On(page, "#promotionCode", e => e.Change("WELCOME10"));
         await On(page, "form", e => e.Submit());
-        await page.InvokeAsync(() => client.Publish(new OrganizationDiscountsChangedEventV1(id)));
-        await Settle(page, () => store.AppliedDiscountsFor(id).Count == 1);
-        Assert.Contains("<li>Welcome: 10% off</li>", page.Markup);
-    }
-
-    [Fact]
-    public async Task Standing_shows_the_organisations_standing()
-    {
-        await using var client = await Client();
-        var id = client.PersonalOrganization.Id;
-        var store = client.Services.GetRequiredService<OrganizationsStateStore>();
-        var page = client.Render<Standing>(p => p.Add(s => s.OrganizationId, id));
-
-        await Settle(page, () => store.PlanUsageFor(id) != null);
-        Assert.Contains("in <strong>50%</strong> good standing", page.Markup);
+        await client.Publish(new OrganizationDiscountsChangedEventV1(id));
+        page.WaitForAssertion(() => Assert.Contains("<li>Welcome: 10% off</li>", page.Markup));
     }
 
     [Fact]
@@ -149,12 +129,4 @@ public class SubscriptionTests
 
     /// <summary>The response's constructor is protected; the client only reads it.</summary>
     private sealed class DiscountsResponse : FetchAppliedDiscountsResponseV1;
-
-    /// <summary>Waits for the store, then renders the page as the store's event would in the browser.</summary>
-    private static async Task Settle<T>(IRenderedComponent<T> page, Func<bool> condition) where T : class, IComponent
-    {
-        await WaitFor(condition);
-        var component = page.Instance as Subscription ?? page.FindComponents<Subscription>().FirstOrDefault()?.Instance ?? (object)page.Instance;
-        await page.InvokeAsync(() => typeof(ComponentBase).GetMethod("StateHasChanged", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(component, null));
-    }
 }

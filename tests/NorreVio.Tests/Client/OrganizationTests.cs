@@ -137,7 +137,7 @@ public class OrganizationTests
             sent.Select(d => (d.Key, d.Value, d.Mode)));
         var saved = new ApiClientSerializer().Clone(organization);
         saved.FieldDefaults = sent;
-        await page.InvokeAsync(() => client.Publish(new OrganizationChangedEventV1(saved)));
+        await client.Publish(new OrganizationChangedEventV1(saved));
         page.WaitForAssertion(() => Assert.Contains("Team member||Acme Widgets", page.Markup));
     }
 

@@ -88,7 +88,7 @@ public class TemplateTests
         clone.WaitForAssertion(() => clone.Find("button").Click());
         clone.WaitForAssertion(() => Assert.EndsWith($"customers/{client.Person.PersonId}/templates/{copy.Id}/edit", navigation.Uri.Split('?')[0]));
         var editor = client.Render<Edit>(p => p.Add(x => x.CustomerId, client.Person.PersonId).Add(x => x.TemplateId, copy.Id));
-        await editor.InvokeAsync(() => client.Publish(new CustomTemplateCreatedEventV1(copy)));
+        await client.Publish(new CustomTemplateCreatedEventV1(copy));
 
         editor.WaitForAssertion(() => Assert.Equal("Copy of Classic", editor.Find("#name").GetAttribute("value")));
         Assert.Equal(classic.Id, client.Api.SentOf<CloneTemplateCommandV1>().Single().TemplateId);
