@@ -39,7 +39,7 @@ public class SubscriptionTests
         client.Api.On<FetchAppliedDiscountsRequestV1>(r => new DiscountsResponse());
         client.Services.GetRequiredService<ClientAppSettings>().PaymentsEnabled = true;
         client.Start();
-        client.Services.GetRequiredService<OrganizationIdProvider>().Value = organization.Id;
+        client.Route<OrganizationIdProvider>(organization.Id);
         var provider = client.Services.GetRequiredService<OrganizationProvider>();
         await WaitFor(() => provider.Value.Name == organization.Name && client.Services.GetRequiredService<PlanStateStore>().Plans.Count == 2);
         return client;

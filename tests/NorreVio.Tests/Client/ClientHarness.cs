@@ -18,6 +18,7 @@ using NorreVio.Api.Contracts.Person.Signatures;
 using NorreVio.Api.Contracts.Plans;
 using NorreVio.Api.Contracts.Templates;
 using NorreVio.App.Client;
+using NorreVio.App.Client.CascadingValueProviders;
 using NorreVio.App.Client.Configuration;
 using NorreVio.App.Client.Infrastructure.Authentication;
 using NorreVio.App.Client.Infrastructure.Cookies;
@@ -126,6 +127,10 @@ public sealed class ClientHarness : BunitContext
         Services.ActivateRequiredServices();
         release();
     }
+
+    /// <summary>Sets a route's id as its route tracker does, on the browser's thread.</summary>
+    public void Route<TProvider>(Guid id) where TProvider : ValueProvider<Guid> =>
+        Renderer.Dispatcher.InvokeAsync(() => Services.GetRequiredService<TProvider>().Value = id).Wait();
 
     /// <summary>
     /// Waits up to five seconds for what the stores' background loading makes true.

@@ -51,7 +51,7 @@ public class OrganizationTests
         client.StockTemplates.Add(_stock);
         organization.DefaultTemplateId = _stock.Id;
         client.Start();
-        client.Services.GetRequiredService<OrganizationIdProvider>().Value = organization.Id;
+        client.Route<OrganizationIdProvider>(organization.Id);
         var provider = client.Services.GetRequiredService<OrganizationProvider>();
         await WaitFor(() => provider.Value.Name == organization.Name);
         return organization;
@@ -288,7 +288,7 @@ public class OrganizationTests
         var organization = await Open(client);
         var work = new EmailAddressDto(Guid.NewGuid(), "susan@acme.example", organization.Id, false);
         client.Person.EmailAddresses = [.. client.Person.EmailAddresses, work];
-        client.Services.GetRequiredService<PersonIdProvider>().Value = client.Person.PersonId;
+        client.Route<PersonIdProvider>(client.Person.PersonId);
         await WaitFor(() => client.Services.GetRequiredService<PersonProvider>().Value != null);
         var signature = new SignatureUpdateDto(Guid.NewGuid(), client.Person.PersonId, "home", "Home", "At home.",
             client.Person.EmailAddresses[0].Id, home.Id, new Dictionary<string, string> { ["GivenName"] = "Susan" });

@@ -158,7 +158,7 @@ public class SignatureTests
     {
         client.Services.GetRequiredService<SignatureStateStore>();
         client.Start();
-        client.Services.GetRequiredService<PersonIdProvider>().Value = client.Person.PersonId;
+        client.Route<PersonIdProvider>(client.Person.PersonId);
         await WaitFor(() => client.Services.GetRequiredService<PersonProvider>().Value != null);
     }
 
