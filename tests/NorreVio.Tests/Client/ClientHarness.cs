@@ -118,13 +118,18 @@ public sealed class ClientHarness : BunitContext
     }
 
     /// <summary>
-    /// Resolves every state store, as Program.Main does before the first render. The browser runs
-    /// no store's loading until every store is built and listening; the API waits until then here.
+    /// Resolves every state store, as Program.Main does before the first render, and every value
+    /// provider, as the first render does, on the browser's thread. The browser runs no store's
+    /// loading until every store is built and listening; the API waits until then here.
     /// </summary>
     public void Start()
     {
         var release = Api.Hold();
-        Services.ActivateRequiredServices();
+        Renderer.Dispatcher.InvokeAsync(() =>
+        {
+            Services.ActivateRequiredServices();
+            foreach (var type in ValueProvidersModule.ValueProviderTypes) Services.GetRequiredService(type);
+        }).Wait();
         release();
     }
 

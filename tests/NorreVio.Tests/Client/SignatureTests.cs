@@ -156,7 +156,6 @@ public class SignatureTests
     /// </summary>
     internal static async Task Start(ClientHarness client)
     {
-        client.Services.GetRequiredService<SignatureStateStore>();
         client.Start();
         client.Route<PersonIdProvider>(client.Person.PersonId);
         await WaitFor(() => client.Services.GetRequiredService<PersonProvider>().Value != null);
