@@ -46,14 +46,22 @@ public class AccountTests
     [Fact]
     public async Task Signing_out_clears_the_cookies_and_leaves_nobody_signed_in()
     {
+        // Signed in through the API rather than from a cookie: adopting a cookie's token starts one
+        // more re-authentication that the browser finishes before anyone can sign out, but that here
+        // could run on another thread while the test signs out.
         await using var client = new ClientHarness(signedIn: false);
-        var cookies = client.JSInterop.Setup<string>("BrowserCookies.getAll");
-        cookies.SetResult($"norrevio_auth_token={Token(client.Person.PersonId, DateTime.UtcNow.AddHours(1))}");
+        client.JSInterop.Setup<string>("BrowserCookies.getAll").SetResult(string.Empty);
+        client.Api.On<SignInRequestV1>(r => new RefreshTokensResponseV1(Token(client.Person.PersonId, DateTime.UtcNow.AddHours(1)), "refresh-token"));
         var provider = client.Services.GetRequiredService<NorreVioAuthenticationStateProvider>();
-        Assert.True((await provider.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
-        var signedOut = new TaskCompletionSource();
-        provider.AuthenticationStateChanged += async t => { if (!(await t).User.Identity!.IsAuthenticated) signedOut.TrySetResult(); };
-        cookies.SetResult(string.Empty);
+        Assert.False((await provider.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
+        var (signedIn, signedOut) = (new TaskCompletionSource(), new TaskCompletionSource());
+        provider.AuthenticationStateChanged += async t =>
+        {
+            if ((await t).User.Identity!.IsAuthenticated) signedIn.TrySetResult();
+            else if (signedIn.Task.IsCompleted) signedOut.TrySetResult();
+        };
+        await provider.SignIn("susan@example.com", "secret", CancellationToken.None);
+        await signedIn.Task.WaitAsync(TimeSpan.FromSeconds(5));
 
         await provider.SignOut();
         await signedOut.Task.WaitAsync(TimeSpan.FromSeconds(5));

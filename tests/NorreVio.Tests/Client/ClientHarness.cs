@@ -248,7 +248,7 @@ public sealed class FakeApiClient : IApiClient
 
     private Task<TResponse> Answer<TResponse>(object request)
     {
-        var fromPool = SynchronizationContext.Current == null && Browser != null;
+        var fromPool = Thread.CurrentThread.IsThreadPoolThread && SynchronizationContext.Current == null && Browser != null;
         if (fromPool) SynchronizationContext.SetSynchronizationContext(Browser);
         return Answered<TResponse>(request, fromPool);
     }
