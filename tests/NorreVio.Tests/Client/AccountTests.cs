@@ -60,7 +60,7 @@ public class AccountTests
             if ((await t).User.Identity!.IsAuthenticated) signedIn.TrySetResult();
             else if (signedIn.Task.IsCompleted) signedOut.TrySetResult();
         };
-        await provider.SignIn("susan@example.com", "secret", CancellationToken.None);
+        await client.Renderer.Dispatcher.InvokeAsync(() => provider.SignIn("susan@example.com", "secret", CancellationToken.None));
         await signedIn.Task.WaitAsync(TimeSpan.FromSeconds(5));
 
         await provider.SignOut();

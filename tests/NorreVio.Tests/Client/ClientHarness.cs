@@ -240,15 +240,16 @@ public sealed class FakeApiClient : IApiClient
     }
 
     /// <summary>
-    /// The renderer's synchronization context: the browser's one thread. A store that asks from the
-    /// thread pool gets its answer later on it, as the browser's HTTP answers come, and continues there,
+    /// The renderer's synchronization context: the browser's one thread. A store that asks from a
+    /// thread with no context (the thread pool's) gets its answer later on it, as the browser's HTTP
+    /// answers come, and continues there,
     /// so answers, store events and the renders they cause come one at a time and in order.
     /// </summary>
     public SynchronizationContext? Browser { get; set; }
 
     private Task<TResponse> Answer<TResponse>(object request)
     {
-        var fromPool = Thread.CurrentThread.IsThreadPoolThread && SynchronizationContext.Current == null && Browser != null;
+        var fromPool = SynchronizationContext.Current == null && Browser != null;
         if (fromPool) SynchronizationContext.SetSynchronizationContext(Browser);
         return Answered<TResponse>(request, fromPool);
     }
