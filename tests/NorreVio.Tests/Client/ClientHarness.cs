@@ -257,8 +257,8 @@ public sealed class FakeApiClient : IApiClient
     private async Task<TResponse> Answered<TResponse>(object request, bool later)
     {
         await _open;
-        if (later) await Task.Yield();
         lock (Sent) Sent.Add(request);
+        if (later) await Task.Yield();
         if (!_answers.TryGetValue(request.GetType(), out var answer))
             throw new UserErrorApiClientException(new ProblemDetails("Not found", "Not found", 404,
                 $"No answer for {request.GetType().Name}", string.Empty, new Dictionary<string, object>()), string.Empty);

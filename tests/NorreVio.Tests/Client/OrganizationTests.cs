@@ -44,9 +44,9 @@ public class OrganizationTests
         "{{ PositionTitle }}|{{ PhoneNumber }}|{{ Organization }}");
 
     /// <summary>An organisation in which the person has the role, shown as the current one (as its route would).</summary>
-    private static async Task<OrganizationReadDto> Open(ClientHarness client, OrganizationMembershipRole role = OrganizationMembershipRole.Administrator)
+    private static async Task<OrganizationReadDto> Open(ClientHarness client, OrganizationMembershipRole role = OrganizationMembershipRole.Administrator, Guid id = default)
     {
-        var organization = client.NewOrganization(Guid.NewGuid(), "Acme Widgets");
+        var organization = client.NewOrganization(id == default ? Guid.NewGuid() : id, "Acme Widgets");
         client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), organization.Id, client.Person.PersonId, role));
         client.StockTemplates.Add(_stock);
         organization.DefaultTemplateId = _stock.Id;
@@ -181,9 +181,9 @@ public class OrganizationTests
     public async Task A_refused_role_change_puts_the_members_role_back()
     {
         await using var client = new ClientHarness();
-        var organization = await Open(client);
-        var colleague = new PersonReadDto(Guid.NewGuid(), "Bob", "Builder", [], Guid.NewGuid());
-        client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), organization.Id, colleague.PersonId, OrganizationMembershipRole.Member));
+        var (id, colleague) = (Guid.NewGuid(), new PersonReadDto(Guid.NewGuid(), "Bob", "Builder", [], Guid.NewGuid()));
+        client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), id, colleague.PersonId, OrganizationMembershipRole.Member));
+        var organization = await Open(client, id: id);
         client.Api.On<FetchPeopleRequestV1>(r => new FetchPeopleResponseV1([client.Person, colleague]));
         client.Api.On<ChangeMemberRoleCommandV1>(c => throw new UserErrorApiClientException(
             new ProblemDetails("Invalid", "Invalid", 400, "An organisation needs at least one administrator.", "", new Dictionary<string, object>()), ""));
@@ -221,8 +221,9 @@ public class OrganizationTests
     public async Task Organisation_templates_offer_Edit_and_Delete_only_to_the_organisations_administrators(OrganizationMembershipRole role)
     {
         await using var client = new ClientHarness();
-        var organization = await Open(client, role);
-        client.CustomTemplates.Add(new CustomTemplateDto(Guid.NewGuid(), "Brand", "Ours.", "<p>{{ GivenName }}</p>", organization.Id));
+        var id = Guid.NewGuid();
+        client.CustomTemplates.Add(new CustomTemplateDto(Guid.NewGuid(), "Brand", "Ours.", "<p>{{ GivenName }}</p>", id));
+        var organization = await Open(client, role, id);
         var organizations = client.Services.GetRequiredService<OrganizationsStateStore>();
         // As the header and the terms gate do, the person's memberships are loaded: they administer their personal organisation.
         await WaitFor(() => organizations.MembershipsFor(organization.Id).Any() && organizations.MembershipsFor(client.PersonalOrganization.Id).Any());
@@ -238,9 +239,10 @@ public class OrganizationTests
     public async Task Applying_a_template_opened_directly_fetches_it_for_the_preview_and_sends_it_to_all_signatures()
     {
         await using var client = new ClientHarness();
-        var organization = await Open(client);
-        var template = new CustomTemplateDto(Guid.NewGuid(), "Brand", "Ours.", "<p>Brand of {{ GivenName }}</p>", organization.Id);
+        var id = Guid.NewGuid();
+        var template = new CustomTemplateDto(Guid.NewGuid(), "Brand", "Ours.", "<p>Brand of {{ GivenName }}</p>", id);
         client.CustomTemplates.Add(template);
+        var organization = await Open(client, id: id);
         client.Api.On<ApplyTemplateToAllSignaturesCommandV1>(c => new ApplyTemplateToAllSignaturesResponseV1());
 
         var page = client.Render<ApplyToAllSignatures>(p => p.Add(a => a.OrganizationId, organization.Id).Add(a => a.TemplateId, template.Id));
