@@ -183,8 +183,8 @@ public class OrganizationTests
         await using var client = new ClientHarness();
         var (id, colleague) = (Guid.NewGuid(), new PersonReadDto(Guid.NewGuid(), "Bob", "Builder", [], Guid.NewGuid()));
         client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), id, colleague.PersonId, OrganizationMembershipRole.Member));
-        var organization = await Open(client, id: id);
         client.Api.On<FetchPeopleRequestV1>(r => new FetchPeopleResponseV1([client.Person, colleague]));
+        var organization = await Open(client, id: id);
         client.Api.On<ChangeMemberRoleCommandV1>(c => throw new UserErrorApiClientException(
             new ProblemDetails("Invalid", "Invalid", 400, "An organisation needs at least one administrator.", "", new Dictionary<string, object>()), ""));
 
