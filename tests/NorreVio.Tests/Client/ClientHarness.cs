@@ -94,6 +94,8 @@ public sealed class ClientHarness : BunitContext
         Services.AddSingleton(new Lazy<IApiClient>(() => Api));
 
         var authorization = AddAuthorization();
+        Services.AddSingleton<AuthenticationStateProvider>(new HeldAuthentication(
+            (AuthenticationStateProvider)Services.Last(d => d.ServiceType == typeof(AuthenticationStateProvider)).ImplementationInstance!, Api));
         if (signedIn)
         {
             authorization.SetAuthorized("susan@example.com");
@@ -182,6 +184,30 @@ public sealed class ClientHarness : BunitContext
             new FetchCustomTemplatesForCustomerResponseV1(CustomTemplates.Where(t => t.OwnerId == r.OrganizationId).ToArray()));
     }
 
+    /// <summary>
+    /// bunit's signed-in state, answered once the API opens. A state store's base constructor starts
+    /// its loading on the thread pool, where it could run before the store's own constructor has set
+    /// its fields; in the browser it runs on the one thread once every store is built.
+    /// </summary>
+    private sealed class HeldAuthentication : AuthenticationStateProvider
+    {
+        private readonly AuthenticationStateProvider _signedIn;
+        private readonly FakeApiClient _api;
+
+        public HeldAuthentication(AuthenticationStateProvider signedIn, FakeApiClient api)
+        {
+            _signedIn = signedIn;
+            _api = api;
+            signedIn.AuthenticationStateChanged += NotifyAuthenticationStateChanged;
+        }
+
+        public override async Task<AuthenticationState> GetAuthenticationStateAsync()
+        {
+            await _api.Opened;
+            return await _signedIn.GetAuthenticationStateAsync();
+        }
+    }
+
     private sealed class NoLocalStorage : ILocalStorageService
     {
         public event EventHandler<ChangingEventArgs>? Changing { add { } remove { } }
@@ -231,6 +257,9 @@ public sealed class FakeApiClient : IApiClient
     public event Func<HttpResponseMessage, CancellationToken, Task>? OnAfterHttpResponse { add { } remove { } }
 
     private Task _open = Task.CompletedTask;
+
+    /// <summary>Completes once the API answers: at once, or when what <see cref="Hold"/> gave is called.</summary>
+    public Task Opened => _open;
 
     public Action Hold()
     {
