@@ -87,13 +87,30 @@ public class AccountTests
         navigation.NavigateTo(signatures);
         client.Start();
 
-        var gate = client.Render<TermsOfServiceGate>();
-        gate.WaitForAssertion(() => Assert.Contains("account/accept-terms?RedirectUrl=", navigation.Uri));
+        client.Render<TermsOfServiceGate>();
+        await WaitFor(() => navigation.Uri.Contains("account/accept-terms?RedirectUrl="));
         var page = client.Render<AcceptTermsOfService>();
         page.Find("button").Click();
 
         page.WaitForAssertion(() => Assert.EndsWith(signatures, navigation.Uri));
         Assert.Single(client.Api.SentOf<AcceptTermsOfServiceCommandV1>());
+    }
+
+    [Fact]
+    public async Task The_terms_gate_still_redirects_when_the_profile_arrived_before_the_signed_in_persons_id()
+    {
+        await using var client = new ClientHarness();
+        client.Person.AcceptedTermsAt = null;
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo($"person/{client.Person.PersonId}/signatures");
+        var people = await client.Renderer.Dispatcher.InvokeAsync(() => client.Services.GetRequiredService<PersonStateStore>());
+        await WaitFor(() => people.Person(client.Person.PersonId) != null);
+
+        var release = client.Api.Hold(); // the logged-in person's store learns the id only once released
+        client.Render<TermsOfServiceGate>();
+        release();
+
+        await WaitFor(() => navigation.Uri.Contains("account/accept-terms?RedirectUrl="));
     }
 
     [Fact]

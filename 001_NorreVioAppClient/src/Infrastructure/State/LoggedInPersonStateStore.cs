@@ -47,6 +47,11 @@ public class LoggedInPersonStateStore : StateStoreBase
         var userId = userIdClaim.Value;
         // Guid.Parse throws when the claim value is not a GUID.
         LoggedInPersonId = Guid.Parse(userId);
+
+        // The profile may have arrived before the id was known, when its PersonChanged was ignored;
+        // BumpPeople asks only for people not yet held, so nothing would raise it again.
+        if (LoggedInPerson != null)
+            OnPersonChanged(LoggedInPerson);
         
         // Requests the signed-in person's profile so LoggedInPerson can resolve once it arrives.
         _personStateStore.BumpPeople([ LoggedInPersonId ]);
