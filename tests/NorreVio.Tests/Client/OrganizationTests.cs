@@ -191,8 +191,11 @@ public class OrganizationTests
         var page = client.Render<MemberList>(p => p.Add(l => l.OrganizationId, organization.Id).Add(l => l.ViewMode, "List"));
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tbody tr").Count));
         var susan = () => page.FindAll("tbody tr").Single(tr => tr.TextContent.Contains("Susan"));
-        await page.InvokeAsync(() => susan().QuerySelector("select")!.Change(nameof(OrganizationMembershipRole.Member)));
-        await page.InvokeAsync(() => susan().QuerySelector("form")!.Submit());
+        await page.InvokeAsync(() => // in one step: a store's late event redraws the list, which drops an unsaved choice
+        {
+            susan().QuerySelector("select")!.Change(nameof(OrganizationMembershipRole.Member));
+            susan().QuerySelector("form")!.Submit();
+        });
 
         var command = Assert.Single(client.Api.SentOf<ChangeMemberRoleCommandV1>());
         Assert.Equal((client.Person.PersonId, OrganizationMembershipRole.Member), (command.PersonId, command.Role));
