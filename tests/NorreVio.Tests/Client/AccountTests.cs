@@ -103,10 +103,12 @@ public class AccountTests
         client.Person.AcceptedTermsAt = null;
         var navigation = client.Services.GetRequiredService<NavigationManager>();
         navigation.NavigateTo($"person/{client.Person.PersonId}/signatures");
+        var release = client.Api.Hold(); // as in Start: a store loads once it is built
         var people = await client.Renderer.Dispatcher.InvokeAsync(() => client.Services.GetRequiredService<PersonStateStore>());
+        release();
         await WaitFor(() => people.Person(client.Person.PersonId) != null);
 
-        var release = client.Api.Hold(); // the logged-in person's store learns the id only once released
+        release = client.Api.Hold(); // the logged-in person's store learns the id only once released
         client.Render<TermsOfServiceGate>();
         release();
 
