@@ -38,4 +38,17 @@ internal static class NavigationManagerExtensionMethods
 
         return default;
     }
+
+    /// <summary>
+    /// Resolves a URI, such as a redirect from the query string, against the app's base address and
+    /// returns it only when it stays inside that base; null, or an address elsewhere, gives null.
+    /// </summary>
+    public static Uri? WithinApp(this NavigationManager navigationManager, Uri? uri)
+    {
+        var baseUri = new Uri(navigationManager.BaseUri);
+        return uri != null && Uri.TryCreate(baseUri, uri, out var absolute)
+            && absolute.AbsoluteUri.StartsWith(baseUri.AbsoluteUri, StringComparison.OrdinalIgnoreCase)
+            ? absolute
+            : null;
+    }
 }

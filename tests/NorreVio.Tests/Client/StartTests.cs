@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using NorreVio.App.Client;
 using NorreVio.App.Client.Infrastructure;
+using NorreVio.App.Client.Infrastructure.Messaging;
 using NorreVio.App.Client.ServiceProviderModules;
 
 namespace NorreVio.Tests.Client;
@@ -20,5 +21,17 @@ public class StartTests
             Assert.NotNull(client.Services.GetRequiredService(type));
         Assert.NotEmpty(StateStoresModule.StateStoreTypes);
         Assert.NotEmpty(ValueProvidersModule.ValueProviderTypes);
+    }
+
+    [Fact]
+    public async Task The_message_pump_disposes_while_its_hub_is_unreachable_and_the_connect_loop_retries()
+    {
+        await using var client = new ClientHarness();
+        var pump = ActivatorUtilities.CreateInstance<SignalRMessagePump>(client.Services);
+
+        await pump.StartAsync();
+        await Task.Delay(TimeSpan.FromSeconds(1.5));
+
+        await pump.DisposeAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(5));
     }
 }

@@ -61,6 +61,8 @@ public class TemplateTests
         var mine = client.Custom("Mine");
         client.Api.On<UpdateCustomTemplateCommandV1>(c => new UpdateCustomTemplateResponseV1());
         await Loaded(client);
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo($"customers/{client.Person.PersonId}/templates/{mine.Id}/edit?RedirectUrl={Uri.EscapeDataString(Outside)}");
         var page = client.Render<Edit>(p => p.Add(x => x.CustomerId, client.Person.PersonId).Add(x => x.TemplateId, mine.Id));
 
         page.WaitForAssertion(() => Assert.Equal("Mine", page.Find("#name").GetAttribute("value")));
@@ -72,6 +74,7 @@ public class TemplateTests
         var sent = client.Api.SentOf<UpdateCustomTemplateCommandV1>().Single();
         Assert.Equal((client.Person.PersonalOrganizationId, mine.Id, "<u>{{ GivenName }}</u>"),
             (sent.OrganizationId, sent.Template.Id, sent.Template.Html));
+        page.WaitForAssertion(() => Assert.Equal(navigation.BaseUri + "dashboard", navigation.Uri));
     }
 
     [Fact]
@@ -103,6 +106,8 @@ public class TemplateTests
         client.Custom("Other");
         client.Api.On<DeleteCustomTemplateCommandV1>(c => new DeleteCustomTemplateResponseV1());
         await Loaded(client);
+        var navigation = client.Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo($"customers/{client.Person.PersonId}/templates/{mine.Id}/delete?RedirectUrl={Uri.EscapeDataString(Outside)}");
         var page = client.Render<Delete>(p => p.Add(x => x.CustomerId, client.Person.PersonId).Add(x => x.TemplateId, mine.Id));
 
         page.WaitForAssertion(() => Assert.Equal("Other", page.Find("#fallback-template").GetAttribute("value")));
@@ -116,7 +121,11 @@ public class TemplateTests
         page.WaitForState(() => client.Api.SentOf<DeleteCustomTemplateCommandV1>().Any());
         var sent = client.Api.SentOf<DeleteCustomTemplateCommandV1>().Single();
         Assert.Equal((mine.Id, classic.Id), (sent.TemplateId, sent.FallbackTemplateId));
+        page.WaitForAssertion(() => Assert.Equal(navigation.BaseUri + "dashboard", navigation.Uri));
     }
+
+    /// <summary>A redirect to another site, which the pages must not follow.</summary>
+    private const string Outside = "https://example.org/elsewhere";
 
     private static async Task Loaded(ClientHarness client)
     {

@@ -38,6 +38,10 @@ public class SignalRMessagePump : IAsyncDisposable
     /// time.
     /// </summary>
     private readonly SemaphoreSlim _hubSemaphore = new(1, 1);
+    /// <summary>
+    /// Cancelled at disposal, so the start loop stops retrying and lets go of _hubSemaphore.
+    /// </summary>
+    private readonly CancellationTokenSource _disposing = new();
 
     private readonly ClientAppSettings _clientAppSettings;
     private readonly ILogger _logger;
@@ -59,6 +63,7 @@ public class SignalRMessagePump : IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
+        _disposing.Cancel();
         await StopHubConnection();
 
         await (_hubConnection?.DisposeAsync().AsTask() ?? Task.CompletedTask);
@@ -92,10 +97,10 @@ public class SignalRMessagePump : IAsyncDisposable
     {
         using var op = _logger.BeginOperation("Starting SignalR message pump");
         // The lock is held for the whole retry loop, so a StopHubConnection issued meanwhile waits
-        // until a connection succeeds.
+        // until a connection succeeds or disposal ends the loop.
         using (await _hubSemaphore.LockAsync())
         {
-            while (true)
+            while (!_disposing.IsCancellationRequested)
             {
                 var hubUri = new Uri(_clientAppSettings.ApiEndpoint.Endpoint, "/hubs/message-bus");
 
@@ -136,8 +141,9 @@ public class SignalRMessagePump : IAsyncDisposable
                 SubscribeToAllEventTypes();
 
                 // Bounds each attempt to the 15 second handshake timeout; on expiry both tasks
-                // below are cancelled and the loop retries.
-                using var cts = new CancellationTokenSource(_hubConnection.HandshakeTimeout);
+                // below are cancelled and the loop retries. Disposal cancels them at once.
+                using var cts = CancellationTokenSource.CreateLinkedTokenSource(_disposing.Token);
+                cts.CancelAfter(_hubConnection.HandshakeTimeout);
 
                 // Create a task that will complete when the connection is established.
                 var connectionTask = Task.Run(async () =>
@@ -165,7 +171,8 @@ public class SignalRMessagePump : IAsyncDisposable
                     await _hubConnection.DisposeAsync();
                     _hubConnection = null;
                     // One second pause between failed attempts keeps the retry loop from spinning.
-                    await Task.Delay(TimeSpan.FromSeconds(1));
+                    await Task.Delay(TimeSpan.FromSeconds(1), _disposing.Token)
+                        .ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
                 }
             }
 

@@ -115,7 +115,7 @@ public partial class Delete : SafeComponentBase
             await ApiClient.Do(request);
             _editContext = null;
             _formModel = null!;
-            var returnUri = NavigationManager.TryGetQueryParameter<Uri>("RedirectUrl")
+            var returnUri = NavigationManager.WithinApp(NavigationManager.TryGetQueryParameter<Uri>("RedirectUrl"))
                 ?? new DashboardRoute().RelativeUri;
             NavigationManager.NavigateTo(returnUri);
         }

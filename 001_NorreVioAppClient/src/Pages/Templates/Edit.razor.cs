@@ -82,7 +82,7 @@ public partial class Edit : SafeComponentBase
         var request = new UpdateCustomTemplateCommandV1 (_editableClone!);
         await ApiClient.Do(request);
 
-        var returnUri = NavigationManager.TryGetQueryParameter<Uri>("RedirectUrl")
+        var returnUri = NavigationManager.WithinApp(NavigationManager.TryGetQueryParameter<Uri>("RedirectUrl"))
             ?? new DashboardRoute().RelativeUri;
         NavigationManager.NavigateTo(returnUri);
     }
