@@ -69,6 +69,24 @@ public class SubscriptionTests
         Assert.Contains("Cancel your subscription", page.Markup);
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task The_plan_choice_starts_at_the_active_plan_of_an_organisation_arriving_after_the_page_opens_or_free_without_one(bool onTeam)
+    {
+        await using var client = await Client();
+        var organization = client.NewOrganization(Guid.NewGuid(), "Acme Widgets");
+        organization.ActiveSubscriptions = onTeam ? [new SubscriptionDto(_teamPlanId, DateTimeOffset.UtcNow)] : [];
+        var release = client.Api.Hold();
+        client.Route<OrganizationIdProvider>(organization.Id);
+
+        var page = client.Render<CascadingBlazoredModal>(p => p.AddChildContent<Subscription>(s => s.Add(x => x.OrganizationId, organization.Id)));
+        release();
+
+        var active = onTeam ? _teamPlanId : WellKnownPlans.FreePlanId;
+        page.WaitForAssertion(() => Assert.Equal(active.ToString(), page.Find("#plan").GetAttribute("value")));
+    }
+
     [Fact]
     public async Task Without_a_payment_method_the_card_modal_is_refused_and_no_plan_change_is_sent()
     {

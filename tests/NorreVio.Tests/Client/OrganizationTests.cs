@@ -157,6 +157,24 @@ public class OrganizationTests
     }
 
     [Fact]
+    public async Task The_standing_page_asks_for_the_standing_of_the_organisation_it_is_moved_to()
+    {
+        await using var client = new ClientHarness();
+        client.Services.GetRequiredService<ClientAppSettings>().PaymentsEnabled = true;
+        var other = client.NewOrganization(Guid.NewGuid(), "Other Widgets");
+        client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), other.Id, client.Person.PersonId, OrganizationMembershipRole.Administrator));
+        var organization = await Open(client);
+        client.Api.On<GoodStandingRequestV1>(r => new GoodStandingResponseV1(r.OrganizationId == other.Id ? 0.25m : 0.5m, new PlanUsageDto(2, 1, 0, 0, 0, 1)));
+
+        var page = client.Render<Standing>(p => p.Add(s => s.OrganizationId, organization.Id));
+        page.WaitForAssertion(() => Assert.Contains("<strong>50%</strong>", page.Markup));
+        client.Route<OrganizationIdProvider>(other.Id);
+        page.Render(p => p.Add(s => s.OrganizationId, other.Id));
+
+        page.WaitForAssertion(() => Assert.Contains("<strong>25%</strong>", page.Markup));
+    }
+
+    [Fact]
     public async Task A_domain_name_is_removed_only_once_the_modal_confirms()
     {
         await using var client = new ClientHarness();

@@ -50,8 +50,15 @@ public partial class Standing : SafeComponentBase
             () => OrganizationsStateStore.OrganizationStandingChanged += OnOrganizationStandingChanged,
             () => OrganizationsStateStore.OrganizationStandingChanged -= OnOrganizationStandingChanged
         );
+    }
 
-        // Asks the store to refresh this organisation's standing every time the page initialises.
+    /// <summary>
+    /// Runs on every parameter change, including navigation to another organisation, so the store
+    /// is asked for that organisation's standing too.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        base.OnParametersSet();
         OrganizationsStateStore.BumpStandings(OrganizationId);
     }
 

@@ -73,10 +73,10 @@ public class Subscription : SafeComponentBase
 
     /// <summary>
     /// SingleOrDefault throws if the organization has more than one active subscription. The free
-    /// plan is used only when Organization itself is null.
+    /// plan is used when the organization has no active subscription.
     /// </summary>
     [Optional]
-    public Guid ActivePlanId => Organization?.ActiveSubscriptions.Select(s => s.PlanId).SingleOrDefault() ?? WellKnownPlans.FreePlanId;
+    public Guid ActivePlanId => Organization?.ActiveSubscriptions.Select(s => (Guid?)s.PlanId).SingleOrDefault() ?? WellKnownPlans.FreePlanId;
 
     /// <summary>
     /// An unavailable plan stays listed when it is the active one, so ActivePlan can still find it
@@ -197,10 +197,12 @@ public class Subscription : SafeComponentBase
     }
     
     /// <summary>
-    /// This re-renders because most of the displayed state is derived from the organization.
+    /// This re-renders because most of the displayed state is derived from the organization. An
+    /// organization arriving after parameters were set gets its model and standings here.
     /// </summary>
     private void OnOrganizationChanged(OrganizationReadDto _)
     {
+        if (Model?.OrganizationId != Organization.Id) OnParametersSet();
         StateHasChanged();
     }
     
@@ -224,8 +226,9 @@ public class Subscription : SafeComponentBase
     {
         base.OnParametersSet();
 
-        // Until the organization is available, Model stays unset and no standings are requested.
-        if (Organization is null) return;
+        // Until the organization is available (the provider holds a placeholder while it loads),
+        // Model stays unset and no standings are requested.
+        if (Organization is null or NullOrganizationDto) return;
 
         OrganizationsStateStore.BumpStandings(OrganizationId);
 
