@@ -10,8 +10,12 @@ public class PersonProvider : ValueProvider<PersonReadDto>
     {
         _personIdProvider = personIdProvider;
         _personStateStore = personStateStore;
-        _personIdProvider.ValueChanged += OnPersonIdChanged;
-        _personStateStore.PersonChanged += OnPersonChanged;
+        DoNowThen.UndoOnDispose(
+            () => _personIdProvider.ValueChanged += OnPersonIdChanged,
+            () => _personIdProvider.ValueChanged -= OnPersonIdChanged);
+        DoNowThen.UndoOnDispose(
+            () => _personStateStore.PersonChanged += OnPersonChanged,
+            () => _personStateStore.PersonChanged -= OnPersonChanged);
         Value = _personStateStore.Person(_personIdProvider.Value)!;
     }
 
