@@ -14,6 +14,7 @@ public class ApiClientSerializer : ConfiguredJsonSerializer
             var settings = new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.Auto,
+                SerializationBinder = new NorreVioSerializationBinder(),
                 ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor
             };
             settings.ConfigureForNodaTime(NodaTime.DateTimeZoneProviders.Tzdb);

@@ -10,6 +10,7 @@ public class SignalRSerializerSettings : JsonSerializerSettings
     {
         ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor;
         TypeNameHandling = TypeNameHandling.Auto;
+        SerializationBinder = new NorreVioSerializationBinder();
         this.ConfigureForNodaTime(DateTimeZoneProviders.Tzdb);
     }
 }
