@@ -49,10 +49,10 @@ internal class ApiClient : IApiClient, IAsyncDisposable
         using var sendOperation =
             _logger.BeginOperation("API {HttpMethod} {MessageType} to {RequestUri}", method, typeof(TCommand), uri);
         var json = _serializer.ToJson<ICommand<TCommand, TResponse>>(command);
-        var httpRequest = new HttpRequestMessage(method, uri) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
+        using var httpRequest = new HttpRequestMessage(method, uri) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
         await SetBearerTokenIfAvailable(typeof(TCommand), httpRequest, cancellationToken);
         await (OnBeforeHttpRequest?.Invoke(httpRequest, cancellationToken) ?? Task.CompletedTask);
-        var httpResponse = await _httpClient.SendAsync(httpRequest, cancellationToken);
+        using var httpResponse = await _httpClient.SendAsync(httpRequest, cancellationToken);
         await (OnAfterHttpResponse?.Invoke(httpResponse, cancellationToken) ?? Task.CompletedTask);
         var responseSerialized = await ReadSuccessfulResponseOrThrow(httpResponse);
         var response = _serializer.FromJson<TResponse>(responseSerialized);
@@ -69,7 +69,7 @@ internal class ApiClient : IApiClient, IAsyncDisposable
         var uri = ConstructUri(route);
         using var sendOperation =
             _logger.BeginOperation("API {HttpMethod} {MessageType} to {RequestUri}", method, typeof(TRequest), uri);
-        var httpRequest = new HttpRequestMessage(method, uri);
+        using var httpRequest = new HttpRequestMessage(method, uri);
         if (method != System.Net.Http.HttpMethod.Get)
         {
             var json = _serializer.ToJson<IRequest<TRequest, TResponse>>(request);
@@ -80,7 +80,7 @@ internal class ApiClient : IApiClient, IAsyncDisposable
             await SetBearerTokenIfAvailable(typeof(TRequest), httpRequest, cancellationToken);
 
         await (OnBeforeHttpRequest?.Invoke(httpRequest, cancellationToken) ?? Task.CompletedTask);
-        var httpResponse = await _httpClient.SendAsync(httpRequest, cancellationToken);
+        using var httpResponse = await _httpClient.SendAsync(httpRequest, cancellationToken);
         await (OnAfterHttpResponse?.Invoke(httpResponse, cancellationToken) ?? Task.CompletedTask);
         var responseSerialized = await ReadSuccessfulResponseOrThrow(httpResponse);
         var response = _serializer.FromJson<TResponse>(responseSerialized);
@@ -115,10 +115,18 @@ internal class ApiClient : IApiClient, IAsyncDisposable
         if (httpResponse.IsSuccessStatusCode) return rawResponse;
 
         var statusCode = (int)httpResponse.StatusCode;
-        var problem = string.IsNullOrWhiteSpace(rawResponse)
-            ? new ProblemDetails("API call failed", httpResponse.ReasonPhrase ?? string.Empty, statusCode, rawResponse,
-                string.Empty, new Dictionary<string, object>())
-            : _serializer.FromJson<ProblemDetails>(rawResponse);
+        ProblemDetails? problem = null;
+        try
+        {
+            if (!string.IsNullOrWhiteSpace(rawResponse)) problem = _serializer.FromJson<ProblemDetails>(rawResponse);
+        }
+        catch (JsonException)
+        {
+            // A body that is not a problem in JSON, such as a gateway's HTML error page, is kept as the detail below.
+        }
+
+        problem ??= new ProblemDetails("API call failed", httpResponse.ReasonPhrase ?? string.Empty, statusCode, rawResponse,
+            string.Empty, new Dictionary<string, object>());
         if (statusCode is >= 400 and < 500)
             throw new UserErrorApiClientException(problem, rawResponse);
 

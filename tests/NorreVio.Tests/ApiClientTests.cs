@@ -84,4 +84,20 @@ public class ApiClientTests
 		Assert.Equal(withProblemBody ? "It failed" : new HttpResponseMessage(status).ReasonPhrase, exception.ProblemDetails.Title);
 		Assert.Equal(body, exception.RawResponse);
 	}
+
+	[Theory]
+	[InlineData(HttpStatusCode.BadGateway, typeof(ServerErrorApiClientException))]
+	[InlineData(HttpStatusCode.Forbidden, typeof(UserErrorApiClientException))]
+	public async Task Request_MapsErrorStatusWithHtmlBodyToExceptionWithStatusAndBody(HttpStatusCode status, Type expectedException)
+	{
+		const string body = "<html><body><h1>Gateway error</h1></body></html>";
+		var handler = new RecordingHandler(status, body);
+
+		var exception = await Assert.ThrowsAnyAsync<ApiClientException>(
+			() => Client(handler).Request(new FetchSignatureRequestV1(_id1, _id2), CancellationToken.None));
+
+		Assert.IsType(expectedException, exception);
+		Assert.Equal((int)status, exception.ProblemDetails!.Status);
+		Assert.Equal(body, exception.RawResponse);
+	}
 }
