@@ -16,7 +16,8 @@ public class SignatureDtoDataExtractorTests
 		{
 			["GivenName"] = "Susan",
 			["FamilyName"] = "Chandler",
-			["EmailAddress"] = "susan@example.com"
+			["EmailAddress"] = "susan@example.com",
+			["PhoneNumber"] = "+61 7 3000 1234"
 		};
 		if (logoUrl != null) fields["LogoUrl"] = logoUrl;
 
@@ -36,6 +37,15 @@ public class SignatureDtoDataExtractorTests
 		Assert.StartsWith("BEGIN:VCARD", vCard);
 		Assert.Contains("N:Chandler;Susan;;;", vCard);
 		Assert.Contains(":susan@example.com", vCard);
+	}
+
+	[Fact]
+	public void AddDerivedFields_VCardHoldsPhoneNumberAsWritten()
+	{
+		var qrCodeUrl = Derive(null)[FieldMetadata.QrCodeUrlFieldName];
+
+		var vCard = HttpUtility.UrlDecode(qrCodeUrl[_qrPrefix.Length..^"/v1".Length]);
+		Assert.Contains(":+61 7 3000 1234\r\n", vCard);
 	}
 
 	[Theory]

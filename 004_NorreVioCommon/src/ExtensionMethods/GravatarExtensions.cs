@@ -28,8 +28,7 @@ public static class GravatarExtensions
         }
 
         var trimmedLower = emailAddress.Trim().ToLowerInvariant();
-        // ASCII encoding turns non-ASCII characters into '?' before hashing.
-        var md5Hash = MD5.Calculate(Encoding.ASCII.GetBytes(trimmedLower));
+        var md5Hash = MD5.Calculate(Encoding.UTF8.GetBytes(trimmedLower));
         return new Uri(
                 $"https://www.gravatar.com/avatar/{md5Hash}?size={size}&d=mp&r=g") ?? throw new InvalidOperationException("[NullGuard] Return value of method 'System.Uri NorreVio.Common.ExtensionMethods.GravatarExtensions::GravatarUrl(System.String,System.Int32)' is null.");
     }

@@ -34,12 +34,21 @@ public static class SemaphoreSlimExtensions
 
 		async Task WaitAllSlots()
 		{
-			// Reads the maximum given at construction, not the current free count, so a semaphore
-			// built with no maximum waits int.MaxValue times.
+			// Reads the maximum given at construction; a semaphore built with no maximum has no fixed
+			// number of slots, so the slots free now are taken.
 			var maxSlots = (int)SemaphoreSlimExtensions._maxSlotsField.GetValue(semaphore)!;
-			// Slots are taken one at a time, so cancelling midway leaves the slots already taken
-			// held and unreleased.
-			for (var i = 0; i < maxSlots; i++) await semaphore.WaitAsync(cancellationToken);
+			if (maxSlots == int.MaxValue) maxSlots = semaphore.CurrentCount;
+			// Slots are taken one at a time, so cancelling midway releases the slots already taken.
+			var i = 0;
+			try
+			{
+				for (; i < maxSlots; i++) await semaphore.WaitAsync(cancellationToken);
+			}
+			catch (OperationCanceledException)
+			{
+				if (i > 0) semaphore.Release(i);
+				throw;
+			}
 		}
 	}
 }

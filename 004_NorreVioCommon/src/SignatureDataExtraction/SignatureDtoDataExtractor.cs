@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using NorreVio.Api.Contracts.Organizations;
 using NorreVio.Api.Contracts.Person.Signatures;
 using NorreVio.Common.Configuration;
@@ -91,7 +90,7 @@ public class SignatureDtoDataExtractor : ISignatureDtoDataExtractor
             FamilyName = fields.TryGet("FamilyName"),
             PhoneNumbers = new[] {fields.TryGet("PhoneNumber")}
                 .WhereNotNull()
-                .Select(x => new PhoneNumber { Number = HttpUtility.UrlEncode(x) })
+                .Select(x => new PhoneNumber { Number = x })
                 .ToList(),
             EmailAddresses = new[] {fields.TryGet("EmailAddress")}
                 .WhereNotNull()
