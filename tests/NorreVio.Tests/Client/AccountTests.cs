@@ -1,11 +1,13 @@
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using Bunit;
+using Bunit.TestDoubles;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using NorreVio.Api.Contracts;
 using NorreVio.Api.Contracts.Authentication;
 using NorreVio.Api.Contracts.Person;
+using NorreVio.Api.Contracts.Organizations.Members;
 using NorreVio.Api.Contracts.Person.TermsOfService;
 using NorreVio.App.Client.Infrastructure.Authentication;
 using NorreVio.App.Client.Infrastructure.Logging;
@@ -13,6 +15,7 @@ using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Pages;
 using NorreVio.App.Client.Pages.Account;
 using NorreVio.App.Client.Shared;
+using Serilog;
 using Serilog.Events;
 using Serilog.Parsing;
 using static NorreVio.Tests.Client.ClientHarness;
@@ -70,6 +73,44 @@ public class AccountTests
         Assert.Equal(["norrevio_refresh_token", "norrevio_auth_token"],
             client.JSInterop.Invocations["BrowserCookies.remove"].Select(i => i.Arguments[0]));
         Assert.False((await provider.GetAuthenticationStateAsync()).User.Identity!.IsAuthenticated);
+    }
+
+    [Fact]
+    public async Task Signing_out_drops_the_organisations_members_so_the_next_sign_in_loads_them_again()
+    {
+        await using var client = new ClientHarness();
+        client.Start();
+        var store = client.Services.GetRequiredService<OrganizationsStateStore>();
+        var organizationId = client.PersonalOrganization.Id;
+        await WaitFor(() => store.MembershipsFor(organizationId).Any());
+        var authentication = client.Services.Select(d => d.ImplementationInstance).OfType<BunitAuthenticationStateProvider>().Single();
+
+        authentication.TriggerUnauthenticationStateChanged();
+        await WaitFor(() => store.Memberships.Count == 0);
+        authentication.TriggerAuthenticationStateChanged("susan@example.com",
+            claims: [new Claim(ClaimTypes.Sid, client.Person.PersonId.ToString()), new Claim(ClaimTypes.Email, "susan@example.com")]);
+
+        await WaitFor(() => store.MembershipsFor(organizationId).Any());
+        Assert.Equal(2, client.Api.SentOf<FetchOrganizationMembershipsRequestV1>().Count(r => r.OrganizationId == organizationId));
+    }
+
+    [Fact]
+    public async Task A_profile_load_that_fails_while_signing_in_is_logged()
+    {
+        var (logged, previous) = (new Collect(), Log.Logger);
+        Log.Logger = new LoggerConfiguration().WriteTo.Sink(logged).CreateLogger();
+        try
+        {
+            await using var client = new ClientHarness();
+            client.Api.On<FetchPersonRequestV1>(r => throw new HttpRequestException("The network is down."));
+            client.Start();
+
+            await WaitFor(() => logged.Any(e => e.Level == LogEventLevel.Error && e.Exception is HttpRequestException));
+        }
+        finally
+        {
+            Log.Logger = previous;
+        }
     }
 
     [Fact]
@@ -189,5 +230,12 @@ public class AccountTests
     private sealed class Capture(LogEvent expected) : Serilog.Core.ILogEventSink
     {
         public void Emit(LogEvent logEvent) => Assert.Same(expected, logEvent);
+    }
+
+    private sealed class Collect : Serilog.Core.ILogEventSink
+    {
+        private readonly List<LogEvent> _events = [];
+        public void Emit(LogEvent logEvent) { lock (_events) _events.Add(logEvent); }
+        public bool Any(Func<LogEvent, bool> match) { lock (_events) return _events.Any(match); }
     }
 }

@@ -151,9 +151,25 @@ public class OrganizationTests
         var release = client.Api.Hold();
 
         var page = client.Render<Standing>(p => p.Add(s => s.OrganizationId, organization.Id));
-        Assert.Contains("<strong>00%</strong>", page.Markup);
+        Assert.Contains("<strong>%</strong>", page.Markup); // not yet known, rather than 0%
         release();
         page.WaitForAssertion(() => Assert.Contains("<strong>50%</strong>", page.Markup));
+    }
+
+    [Fact]
+    public async Task Members_whose_first_load_failed_are_loaded_when_next_asked_for()
+    {
+        await using var client = new ClientHarness();
+        var organization = client.NewOrganization(Guid.NewGuid(), "Acme Widgets");
+        client.Memberships.Add(new OrganizationMembershipDto(Guid.NewGuid(), organization.Id, client.Person.PersonId, OrganizationMembershipRole.Member));
+        var asked = 0;
+        client.Api.On<FetchOrganizationMembershipsRequestV1>(r => r.OrganizationId == organization.Id && Interlocked.Increment(ref asked) == 1
+            ? throw new HttpRequestException("The network is down.")
+            : new FetchOrganizationMembershipsResponseV1(client.Memberships.Where(m => m.OrganizationId == r.OrganizationId).ToArray()));
+        client.Start();
+        var store = client.Services.GetRequiredService<OrganizationsStateStore>();
+
+        await WaitFor(() => store.MembershipsFor(organization.Id).Any());
     }
 
     [Fact]

@@ -118,6 +118,21 @@ public class TemplateTests
         Assert.Equal((mine.Id, classic.Id), (sent.TemplateId, sent.FallbackTemplateId));
     }
 
+    [Fact]
+    public async Task Own_templates_whose_first_load_failed_are_loaded_when_next_asked_for()
+    {
+        await using var client = new ClientHarness();
+        var mine = client.Custom("Mine");
+        var asked = 0;
+        client.Api.On<FetchCustomTemplatesForCustomerRequestV1>(r => Interlocked.Increment(ref asked) == 1
+            ? throw new HttpRequestException("The network is down.")
+            : new FetchCustomTemplatesForCustomerResponseV1(client.CustomTemplates.ToArray()));
+        await Start(client);
+        var templates = client.Services.GetRequiredService<TemplatesStateStore>();
+
+        await WaitFor(() => templates.ForPerson(client.Person.PersonId).Any(t => t.Id == mine.Id));
+    }
+
     private static async Task Loaded(ClientHarness client)
     {
         await Start(client);

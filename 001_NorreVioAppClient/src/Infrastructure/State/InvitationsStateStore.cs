@@ -13,6 +13,7 @@ public class InvitationsStateStore : StateStoreBase,
   IObserveEvent<InvitationExpiredEventV1>
 {
   private readonly IApiClient _apiClient;
+  private CancellationTokenSource _signedIn = new();
 
   public IReadOnlyCollection<InvitationReadDto> PendingInvitations { get; private set; } = Array.Empty<InvitationReadDto>();
 
@@ -44,14 +45,16 @@ public class InvitationsStateStore : StateStoreBase,
   {
     await Task.CompletedTask;
     // The first load runs in the background so sign-in is not held up; its exceptions are not
-    // observed.
-    Task.Run(async () => await RefreshPendingInvitations(CancellationToken.None));
+    // observed. Sign-out cancels it, so a late answer cannot bring the list back.
+    var signedIn = _signedIn = new CancellationTokenSource();
+    Task.Run(async () => await RefreshPendingInvitations(signedIn.Token));
   }
 
   protected override async Task OnSignedOut(CancellationToken cancellationToken)
   {
     await Task.CompletedTask;
     // Cleared on sign-out so pending invitations never show for the next user.
+    _signedIn.Cancel();
     PendingInvitations = Array.Empty<InvitationReadDto>();
   }
 

@@ -172,10 +172,8 @@ public class OrganizationsStateStore
 
     public decimal? StandingFor(Guid organizationId)
     {
-        _standingsByOrganization.TryGetValue(organizationId, out var standing);
-        // A missing entry gives 0 from TryGetValue, so this returns 0 rather than null until
-        // standing is fetched.
-        return standing;
+        // Null until standing is fetched, so an unloaded standing is not read as a real 0.
+        return _standingsByOrganization.TryGetValue(organizationId, out var standing) ? standing : null;
     }
 
     public IReadOnlyCollection<string> AppliedDiscountsFor(Guid organizationId)
@@ -221,12 +219,17 @@ public class OrganizationsStateStore
 
     protected override async Task OnSignedOut(CancellationToken cancellationToken)
     {
-        // Only organizations are cleared. Memberships, discounts, usage, standings and the fetched
-        // marker stay until disposal.
+        // Everything held for the user is cleared, fetched markers too, so the next user fetches
+        // from scratch.
         using var mutex = await _semaphore.LockAsync(cancellationToken);
 
         await ClearCache(_localStorage, CacheKey(CacheName, CacheSchemaVersion));
         _organizations.Clear();
+        _appliedDiscountsByOrganization.Clear();
+        _organizationMemberships.Clear();
+        _organizationMembershipsFetched.Clear();
+        _planUsageByOrganization.Clear();
+        _standingsByOrganization.Clear();
     }
 
     public void BumpOrganization(Guid organizationId)
@@ -237,9 +240,9 @@ public class OrganizationsStateStore
             return;
         }
 
-        // Fire and forget with no cancellation. An exception from the request is lost with the
-        // discarded task.
-        _ = Task.Run(() => FetchOrganization(organizationId, CancellationToken.None));
+        // Fire and forget with no cancellation. An exception from the request is logged.
+        _ = Task.Run(() => FetchOrganization(organizationId, CancellationToken.None)).ContinueWith(
+            t => _logger.Error(t.Exception, "Could not fetch organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchOrganization(Guid organizationId, CancellationToken cancellationToken)
@@ -285,16 +288,17 @@ public class OrganizationsStateStore
             return;
         }
 
-        _ = Task.Run(() => FetchMemberships(organizationId, CancellationToken.None));
+        _ = Task.Run(() => FetchMemberships(organizationId, CancellationToken.None)).ContinueWith(
+            t => _logger.Error(t.Exception, "Could not fetch memberships for organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchMemberships(Guid organizationId, CancellationToken cancellationToken)
     {
         using var mutex = await _semaphore.LockAsync(cancellationToken);
 
-        // The organization is marked before the request. If the request throws, it stays marked
-        // and is never fetched again.
-        if (!_organizationMembershipsFetched.Add(organizationId))
+        // The organization is marked only once its memberships arrive, so a failed request is
+        // tried again by the next bump.
+        if (_organizationMembershipsFetched.Contains(organizationId))
         {
             _logger.Verbose(
                 "We've already fetched memberships for organization {OrganizationId}. Not re-fetching - updates will arrive via SignalR.",
@@ -306,6 +310,7 @@ public class OrganizationsStateStore
 
         var request = new FetchOrganizationMembershipsRequestV1(organizationId);
         var response = await _apiClient.Request(request, cancellationToken: cancellationToken);
+        _organizationMembershipsFetched.Add(organizationId);
         var personIds = response.Memberships.Select(m => m.PersonId).ToArray();
 
         // Loads the members' people as well, so names can be shown next to memberships.
@@ -321,7 +326,8 @@ public class OrganizationsStateStore
             return;
         }
 
-        _ = Task.Run(() => FetchAppliedDiscounts(organizationId, CancellationToken.None));
+        _ = Task.Run(() => FetchAppliedDiscounts(organizationId, CancellationToken.None)).ContinueWith(
+            t => _logger.Error(t.Exception, "Could not fetch applied discounts for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchAppliedDiscounts(Guid organizationId, CancellationToken cancellationToken)
@@ -354,7 +360,8 @@ public class OrganizationsStateStore
             return;
         }
 
-        _ = Task.Run(() => FetchStandings(organizationId, CancellationToken.None));
+        _ = Task.Run(() => FetchStandings(organizationId, CancellationToken.None)).ContinueWith(
+            t => _logger.Error(t.Exception, "Could not fetch standings for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchStandings(Guid organizationId, CancellationToken cancellationToken)
@@ -424,8 +431,7 @@ public class OrganizationsStateStore
 
     public override async ValueTask DisposeAsync()
     {
-        // The gate is disposed first. A fetch still waiting on it fails, and its error is lost
-        // with the discarded task.
+        // The gate is disposed first. A fetch still waiting on it fails, and its error is logged.
         _semaphore.Dispose();
 
         await base.DisposeAsync();

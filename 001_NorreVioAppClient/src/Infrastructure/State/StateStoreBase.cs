@@ -102,7 +102,14 @@ public abstract class StateStoreBase :
             // cancelled.
             using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
 
-            await OnAuthenticationStateChanged(authenticationStateTask, cts.Token);
+            try
+            {
+                await OnAuthenticationStateChanged(authenticationStateTask, cts.Token);
+            }
+            catch (Exception e)
+            {
+                _logger.Error(e, "{StateStore} could not follow the sign-in change.", GetType().Name);
+            }
         });
     }
 

@@ -24,6 +24,7 @@ public class TemplatesStateStore : StateStoreBase,
     private readonly ILocalStorageService _localStorage;
     private readonly IClock _clock;
     private readonly IApiClient _apiClient;
+    private readonly ILogger _logger;
     private readonly LoggedInPersonStateStore _loggedInPersonStateStore;
     private readonly PersonStateStore _personStateStore;
     private readonly ConcurrentSet<Guid> _alreadyFetchedByCustomer = new();
@@ -45,6 +46,7 @@ public class TemplatesStateStore : StateStoreBase,
         _localStorage = localStorage;
         _loggedInPersonStateStore = loggedInPersonStateStore;
         _apiClient = apiClient;
+        _logger = args.Logger;
         _personStateStore = personStateStore;
         _clock = clock;
         DoNowThen.UndoOnDispose(() => { loggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged; },
@@ -227,8 +229,9 @@ public class TemplatesStateStore : StateStoreBase,
     {
         if (organizationId == Guid.Empty) return;
         // Fire-and-forget with no cancellation, so callers such as property getters never block;
-        // the result lands through Apply and a state change.
-        Task.Run(() => RefreshCustomTemplates(organizationId, CancellationToken.None));
+        // the result lands through Apply and a state change, and a failure is logged.
+        Task.Run(() => RefreshCustomTemplates(organizationId, CancellationToken.None)).ContinueWith(
+            t => _logger.Error(t.Exception, "Could not fetch custom templates for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task RefreshCustomTemplates(Guid customerId, CancellationToken cancellationToken)
@@ -238,10 +241,12 @@ public class TemplatesStateStore : StateStoreBase,
         using var mutex = await _semaphore.LockAsync(cancellationToken);
 
         // Each organization is fetched at most once per sign-in; repeat bumps return here until
-        // sign-out clears the set, after which push events keep the list current.
-        if (!_alreadyFetchedByCustomer.Add(customerId)) return;
+        // sign-out clears the set, after which push events keep the list current. It is marked only
+        // once the response arrives, so a failed request is tried again by the next bump.
+        if (_alreadyFetchedByCustomer.Contains(customerId)) return;
         var response =
             await _apiClient.Request(new FetchCustomTemplatesForCustomerRequestV1(customerId), cancellationToken);
+        _alreadyFetchedByCustomer.Add(customerId);
         // Templates held locally for this owner but absent from the response were deleted while
         // unobserved; they are removed and announced as departed before the fresh list is applied.
         var customerTemplateIds = _customTemplates.Values.Where(t => t.OwnerId == customerId).Select(t => t.Id);
