@@ -7,7 +7,8 @@ using Microsoft.Extensions.DependencyInjection;
 using NorreVio.Api.Contracts;
 using NorreVio.Api.Contracts.Authentication;
 using NorreVio.Api.Contracts.Person;
-using NorreVio.Api.Contracts.Organizations.Members;
+using NorreVio.Api.Contracts.Organizations;
+using NorreVio.Api.Contracts.Person.Organizations;
 using NorreVio.Api.Contracts.Person.TermsOfService;
 using NorreVio.App.Client.Infrastructure.Authentication;
 using NorreVio.App.Client.Infrastructure.Logging;
@@ -81,17 +82,17 @@ public class AccountTests
         await using var client = new ClientHarness();
         client.Start();
         var store = client.Services.GetRequiredService<OrganizationsStateStore>();
-        var organizationId = client.PersonalOrganization.Id;
+        var (organizationId, personId) = (client.PersonalOrganization.Id, client.Person.PersonId);
         await WaitFor(() => store.MembershipsFor(organizationId).Any());
         var authentication = client.Services.Select(d => d.ImplementationInstance).OfType<BunitAuthenticationStateProvider>().Single();
+        // The next sign-in finds another role, as another person signing in on this browser would.
+        client.Memberships[0] = new OrganizationMembershipDto(Guid.NewGuid(), organizationId, personId, OrganizationMembershipRole.Member);
 
         authentication.TriggerUnauthenticationStateChanged();
-        await WaitFor(() => store.Memberships.Count == 0);
         authentication.TriggerAuthenticationStateChanged("susan@example.com",
-            claims: [new Claim(ClaimTypes.Sid, client.Person.PersonId.ToString()), new Claim(ClaimTypes.Email, "susan@example.com")]);
+            claims: [new Claim(ClaimTypes.Sid, personId.ToString()), new Claim(ClaimTypes.Email, "susan@example.com")]);
 
-        await WaitFor(() => store.MembershipsFor(organizationId).Any());
-        Assert.Equal(2, client.Api.SentOf<FetchOrganizationMembershipsRequestV1>().Count(r => r.OrganizationId == organizationId));
+        await WaitFor(() => store.MembershipsFor(organizationId).SingleOrDefault()?.Role == OrganizationMembershipRole.Member);
     }
 
     [Fact]

@@ -242,7 +242,7 @@ public class OrganizationsStateStore
 
         // Fire and forget with no cancellation. An exception from the request is logged.
         _ = Task.Run(() => FetchOrganization(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Error(t.Exception, "Could not fetch organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+            t => _logger.Warning(t.Exception, "Could not fetch organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchOrganization(Guid organizationId, CancellationToken cancellationToken)
@@ -289,7 +289,7 @@ public class OrganizationsStateStore
         }
 
         _ = Task.Run(() => FetchMemberships(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Error(t.Exception, "Could not fetch memberships for organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+            t => _logger.Warning(t.Exception, "Could not fetch memberships for organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchMemberships(Guid organizationId, CancellationToken cancellationToken)
@@ -327,7 +327,7 @@ public class OrganizationsStateStore
         }
 
         _ = Task.Run(() => FetchAppliedDiscounts(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Error(t.Exception, "Could not fetch applied discounts for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+            t => _logger.Warning(t.Exception, "Could not fetch applied discounts for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchAppliedDiscounts(Guid organizationId, CancellationToken cancellationToken)
@@ -361,7 +361,7 @@ public class OrganizationsStateStore
         }
 
         _ = Task.Run(() => FetchStandings(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Error(t.Exception, "Could not fetch standings for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+            t => _logger.Warning(t.Exception, "Could not fetch standings for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task FetchStandings(Guid organizationId, CancellationToken cancellationToken)

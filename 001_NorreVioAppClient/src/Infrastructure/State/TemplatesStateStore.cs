@@ -231,7 +231,7 @@ public class TemplatesStateStore : StateStoreBase,
         // Fire-and-forget with no cancellation, so callers such as property getters never block;
         // the result lands through Apply and a state change, and a failure is logged.
         Task.Run(() => RefreshCustomTemplates(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Error(t.Exception, "Could not fetch custom templates for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+            t => _logger.Warning(t.Exception, "Could not fetch custom templates for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task RefreshCustomTemplates(Guid customerId, CancellationToken cancellationToken)
