@@ -285,6 +285,24 @@ public class OrganizationTests
     }
 
     [Fact]
+    public async Task Bulk_updates_upload_a_row_that_leaves_out_its_trailing_empty_cells()
+    {
+        await using var client = new ClientHarness();
+        var organization = await Open(client);
+        client.Api.On<BulkUpdateSignaturesForOrganizationCommandV1>(c => new UpdateSignaturesResponseV1());
+        var page = client.Render<Upload>(p => p.Add(u => u.OrganizationId, organization.Id));
+        var csv = $"SignatureEmailAddress,SignatureSlug,SignatureName,SignatureDescription,SignatureTemplateId,GivenName,PositionTitle\n" +
+            $"bob@acme.example,work,Work,For work.,{_stock.Id},Bob";
+
+        page.WaitForAssertion(() => page.FindComponent<InputFile>());
+        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText(csv, "signatures.csv"));
+
+        await WaitFor(() => client.Api.SentOf<BulkUpdateSignaturesForOrganizationCommandV1>().Any());
+        var uploaded = Assert.Single(Assert.Single(client.Api.SentOf<BulkUpdateSignaturesForOrganizationCommandV1>()).Signatures);
+        Assert.Equal(("bob@acme.example", "Bob", ""), (uploaded.SignatureEmailAddress, uploaded.GivenName, uploaded.PositionTitle));
+    }
+
+    [Fact]
     public async Task A_personal_signature_moves_to_an_organisations_address_only_once_confirmed_and_takes_its_template()
     {
         await using var client = new ClientHarness();

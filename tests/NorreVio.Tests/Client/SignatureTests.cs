@@ -67,6 +67,27 @@ public class SignatureTests
     }
 
     [Fact]
+    public async Task Creating_prefills_the_form_when_the_person_arrives_after_the_page_opens()
+    {
+        await using var client = new ClientHarness();
+        var classic = client.Stock("Classic");
+        client.Start();
+        client.Api.On<CreateSignatureCommandV1>(c => new CreateSignatureResponseV1(Guid.NewGuid()));
+        await WaitFor(() => client.Services.GetRequiredService<TemplatesStateStore>().StockTemplates.Any());
+        var page = client.Render<Create>(p => p.Add(x => x.PersonId, client.Person.PersonId));
+        client.Route<PersonIdProvider>(client.Person.PersonId);
+
+        page.WaitForAssertion(() => page.Find("#name").Change("Work Mail"));
+        page.WaitForAssertion(() => page.Find("#description").Change("For work"));
+        page.WaitForAssertion(() => page.Find("form").Submit());
+
+        page.WaitForState(() => client.Api.SentOf<CreateSignatureCommandV1>().Any());
+        var sent = client.Api.SentOf<CreateSignatureCommandV1>().Single().Signature;
+        Assert.Equal((client.Person.PersonId, classic.Id, client.Person.EmailAddresses[0].Id, "Susan"),
+            (sent.PersonId, sent.TemplateId, sent.EmailAddressId, sent.Fields["GivenName"]));
+    }
+
+    [Fact]
     public async Task Editing_saves_another_template_and_changed_fields_then_returns_where_it_was_opened_from()
     {
         await using var client = new ClientHarness();

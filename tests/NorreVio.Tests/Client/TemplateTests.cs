@@ -54,6 +54,18 @@ public class TemplateTests
     }
 
     [Fact]
+    public async Task The_placeholder_preview_shows_a_custom_variable_as_its_own_token()
+    {
+        await using var client = new ClientHarness();
+        client.Stock("Classic");
+        await Loaded(client);
+        var page = client.Render<Create>(p => p.Add(x => x.CustomerId, client.Person.PersonId));
+
+        page.WaitForAssertion(() => page.Find("#html").Input("<i>{{ Nickname }}</i>"));
+        page.WaitForAssertion(() => Assert.Contains("<i>{{Nickname}}</i>", page.Find("iframe").GetAttribute("srcdoc")));
+    }
+
+    [Fact]
     public async Task Editing_loads_the_template_previews_changes_and_saves_them_for_its_owner()
     {
         await using var client = new ClientHarness();

@@ -55,7 +55,17 @@ namespace NorreVio.App.Client.Pages.Signatures
             );
         }
 
-        private void OnPersonChanged(PersonReadDto person) => StateHasChanged();
+        /// <summary>
+        /// A person who arrives after the parameters were set prefills the form then; a later change
+        /// of the same person only re-renders, keeping what was typed.
+        /// </summary>
+        private void OnPersonChanged(PersonReadDto person)
+        {
+            if (person is not null && person.PersonId != _editModel.PersonId)
+                OnParametersSet();
+            else
+                StateHasChanged();
+        }
 
         protected override void OnParametersSet()
         {

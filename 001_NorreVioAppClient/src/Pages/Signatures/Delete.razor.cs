@@ -56,8 +56,10 @@ namespace NorreVio.App.Client.Pages.Signatures
                 () => SignatureStateStore.SignatureDeparted -= OnSignatureDeparted
             );
 
-            // This handler is never removed, unlike the two above.
-            SignatureStateStore.StateHasChanged += StateHasChanged;
+            DoNowThen.UndoOnDispose(
+                () => SignatureStateStore.StateHasChanged += StateHasChanged,
+                () => SignatureStateStore.StateHasChanged -= StateHasChanged
+            );
         }
 
         /// <summary>

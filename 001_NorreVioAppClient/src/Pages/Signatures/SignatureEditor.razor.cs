@@ -200,9 +200,10 @@ public partial class SignatureEditor : SafeComponentBase
             // goes ahead but the template is left as it was.
             if (defaultTemplate is not null && TemplatesStateStore.IsAvailable(defaultTemplate.Id))
             {
-                // Both the previous template and the one chosen by the move are remembered. If the
-                // user later goes back to the original address, the choice can be undone.
-                _templateBeforeMove = EditModel.TemplateId;
+                // Both the template from before the first move and the one chosen by this move are
+                // remembered. If the user later goes back to the original address, the choice can
+                // be undone.
+                _templateBeforeMove ??= EditModel.TemplateId;
                 _templateAdoptedByMove = defaultTemplate.Id;
                 EditModel.TemplateId = defaultTemplate.Id;
             }

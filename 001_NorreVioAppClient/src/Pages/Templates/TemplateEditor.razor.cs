@@ -86,10 +86,11 @@ namespace NorreVio.App.Client.Pages.Templates
 
         /// <summary>
         /// All-empty ids mean this entry can only be selected through Guid.Empty, and it carries
-        /// the dummy field values so choosing it previews with placeholders.
+        /// the unpopulated preview fields so choosing it previews with placeholders, and the
+        /// template's own variables as their tokens.
         /// </summary>
         SignatureReadDto DummySignature => new(Guid.Empty, Guid.Empty, string.Empty, "(Use placeholder tokens)", string.Empty, Guid.Empty, Guid.Empty,
-            DummySignatureFields.Fields.ToDictionary(kvp => kvp.Key, kvp => kvp.Value),
+            UnpopulatedPreviewFields.ToDictionary(kvp => kvp.Key, kvp => kvp.Value),
             new Uri("https://example.com/signature"), new Uri("https://example.com/signature.png"), false);
 
         /// <summary>
@@ -151,7 +152,7 @@ namespace NorreVio.App.Client.Pages.Templates
 
             // Picks a default only once; a later parameter update keeps the user's choice. Because
             // the placeholder entry is always first and has Guid.Empty, this leaves the id at
-            // Guid.Empty, which still matches that entry.
+            // Guid.Empty, which still matches that entry and its placeholder fields.
             if (SelectedSignatureId == Guid.Empty)
             {
                 SelectedSignatureId = Signatures.Select(s => s.Id).FirstOrDefault();

@@ -44,7 +44,8 @@ public class FallbackCsvConverter : ICsvConverter
         for (var i = 0; i < keys.Length; i++)
         {
             var key = keys[i];
-            var value = values[i];
+            // A row with fewer cells than the header reads its missing cells as empty (null).
+            var value = values.ElementAtOrDefault(i);
 
             // IgnoreCase lets a header such as "name" still bind to a property named Name.
             var p = type.GetProperty(key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);

@@ -35,7 +35,8 @@ public class SignatureBlobDtoCsvConverter : ICsvConverter
             for (var i = 0; i < records.Header.Length; i++)
             {
                 var columnName = records.Header[i];
-                var value = row[i];
+                // A row with fewer cells than the header reads its missing cells as empty (null).
+                var value = row.ElementAtOrDefault(i);
                 dto[columnName] = value;
             }
             return dto;
