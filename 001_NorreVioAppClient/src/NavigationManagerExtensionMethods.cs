@@ -41,7 +41,8 @@ internal static class NavigationManagerExtensionMethods
 
     /// <summary>
     /// Resolves a URI, such as a redirect from the query string, against the app's base address and
-    /// returns it only when it stays inside that base; null, or an address elsewhere, gives null.
+    /// returns it only when it stays inside that base; null, or an address elsewhere (an absolute
+    /// URL to another host fails the prefix check), gives null.
     /// </summary>
     public static Uri? WithinApp(this NavigationManager navigationManager, Uri? uri)
     {

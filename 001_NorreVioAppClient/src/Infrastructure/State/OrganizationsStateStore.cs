@@ -241,8 +241,8 @@ public class OrganizationsStateStore
         }
 
         // Fire and forget with no cancellation. An exception from the request is logged.
-        _ = Task.Run(() => FetchOrganization(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Warning(t.Exception, "Could not fetch organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+        FetchInBackground(() => FetchOrganization(organizationId, CancellationToken.None),
+            "Could not fetch organization {OrganizationId}.", organizationId);
     }
 
     private async Task FetchOrganization(Guid organizationId, CancellationToken cancellationToken)
@@ -288,8 +288,8 @@ public class OrganizationsStateStore
             return;
         }
 
-        _ = Task.Run(() => FetchMemberships(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Warning(t.Exception, "Could not fetch memberships for organization {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+        FetchInBackground(() => FetchMemberships(organizationId, CancellationToken.None),
+            "Could not fetch memberships for organization {OrganizationId}.", organizationId);
     }
 
     private async Task FetchMemberships(Guid organizationId, CancellationToken cancellationToken)
@@ -326,8 +326,8 @@ public class OrganizationsStateStore
             return;
         }
 
-        _ = Task.Run(() => FetchAppliedDiscounts(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Warning(t.Exception, "Could not fetch applied discounts for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+        FetchInBackground(() => FetchAppliedDiscounts(organizationId, CancellationToken.None),
+            "Could not fetch applied discounts for {OrganizationId}.", organizationId);
     }
 
     private async Task FetchAppliedDiscounts(Guid organizationId, CancellationToken cancellationToken)
@@ -360,8 +360,8 @@ public class OrganizationsStateStore
             return;
         }
 
-        _ = Task.Run(() => FetchStandings(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Warning(t.Exception, "Could not fetch standings for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+        FetchInBackground(() => FetchStandings(organizationId, CancellationToken.None),
+            "Could not fetch standings for {OrganizationId}.", organizationId);
     }
 
     private async Task FetchStandings(Guid organizationId, CancellationToken cancellationToken)

@@ -236,6 +236,16 @@ public abstract class StateStoreBase :
     }
 
     /// <summary>
+    /// Runs a fetch on the thread pool without waiting for it; a failure is logged as a warning
+    /// with the organization's id, since the next ask tries again.
+    /// </summary>
+    protected void FetchInBackground(Func<Task> fetch, string failureMessageTemplate, Guid organizationId)
+    {
+        _ = Task.Run(fetch).ContinueWith(t => _logger.Warning(t.Exception, failureMessageTemplate, organizationId),
+            TaskContinuationOptions.OnlyOnFaulted);
+    }
+
+    /// <summary>
     /// Uses the API client's serializer so cached DTOs round-trip the same way as responses from
     /// the service.
     /// </summary>

@@ -24,7 +24,6 @@ public class TemplatesStateStore : StateStoreBase,
     private readonly ILocalStorageService _localStorage;
     private readonly IClock _clock;
     private readonly IApiClient _apiClient;
-    private readonly ILogger _logger;
     private readonly LoggedInPersonStateStore _loggedInPersonStateStore;
     private readonly PersonStateStore _personStateStore;
     private readonly ConcurrentSet<Guid> _alreadyFetchedByCustomer = new();
@@ -46,7 +45,6 @@ public class TemplatesStateStore : StateStoreBase,
         _localStorage = localStorage;
         _loggedInPersonStateStore = loggedInPersonStateStore;
         _apiClient = apiClient;
-        _logger = args.Logger;
         _personStateStore = personStateStore;
         _clock = clock;
         DoNowThen.UndoOnDispose(() => { loggedInPersonStateStore.LoggedInPersonChanged += OnLoggedInPersonChanged; },
@@ -230,8 +228,8 @@ public class TemplatesStateStore : StateStoreBase,
         if (organizationId == Guid.Empty) return;
         // Fire-and-forget with no cancellation, so callers such as property getters never block;
         // the result lands through Apply and a state change, and a failure is logged.
-        Task.Run(() => RefreshCustomTemplates(organizationId, CancellationToken.None)).ContinueWith(
-            t => _logger.Warning(t.Exception, "Could not fetch custom templates for {OrganizationId}.", organizationId), TaskContinuationOptions.OnlyOnFaulted);
+        FetchInBackground(() => RefreshCustomTemplates(organizationId, CancellationToken.None),
+            "Could not fetch custom templates for {OrganizationId}.", organizationId);
     }
 
     private async Task RefreshCustomTemplates(Guid customerId, CancellationToken cancellationToken)

@@ -54,22 +54,10 @@ namespace NorreVio.App.Client.Pages.Signatures
 
             // The redirect target comes from the query string, so it is followed only when it
             // resolves inside the app's base address.
-            var redirectUrl = NavigationManager.TryGetQueryParameter<Uri>(nameof(RedirectUrl));
-            if (redirectUrl == null || !IsWithinApp(redirectUrl))
-                redirectUrl = new DashboardRoute().RelativeUri;
+            var redirectUrl = NavigationManager.WithinApp(NavigationManager.TryGetQueryParameter<Uri>(nameof(RedirectUrl)))
+                ?? new DashboardRoute().RelativeUri;
 
             NavigationManager.NavigateTo(redirectUrl);
-        }
-
-        /// <summary>
-        /// Resolves relative addresses against the base before comparing, so an absolute URL to
-        /// another host fails the prefix check.
-        /// </summary>
-        private bool IsWithinApp(Uri uri)
-        {
-            var baseUri = new Uri(NavigationManager.BaseUri);
-            return Uri.TryCreate(baseUri, uri, out var absolute)
-                && absolute.AbsoluteUri.StartsWith(baseUri.AbsoluteUri, StringComparison.OrdinalIgnoreCase);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
