@@ -135,7 +135,6 @@ internal class ApiClient : IApiClient, IAsyncDisposable
 
     private Uri ConstructUri(string route)
     {
-        var uri = new Uri(_apiEndpoint, route);
-        return uri;
+        return new Uri(_apiEndpoint, route);
     }
 }
