@@ -35,8 +35,8 @@ internal static class RequestRoutingExtensions
             if (value is null) continue;
 
             var placeholder = "{" + property.Name + "}";
-            var v = value.ToString().AssertNotNull();
-            route = Regex.Replace(route, Regex.Escape(placeholder), v.Replace("$", "$$"),
+            var valueText = value.ToString().AssertNotNull();
+            route = Regex.Replace(route, Regex.Escape(placeholder), valueText.Replace("$", "$$"),
                 RegexOptions.IgnoreCase);
         }
 
