@@ -19,15 +19,15 @@ public abstract class RazorRoute
                 .Where(p => p.DeclaringType != typeof(RazorRoute))
                 .ToArray();
 
-            foreach (var romProperty in routeProperties.Where(p => p.GetCustomAttributes<QueryStringParameterAttribute>().None()).ToArray())
+            foreach (var routeProperty in routeProperties.Where(p => p.GetCustomAttributes<QueryStringParameterAttribute>().None()).ToArray())
             {
-                var value = romProperty.GetValue(this);
+                var value = routeProperty.GetValue(this);
                 if (value == null) continue;
                 var urlEncoded = HttpUtility.UrlEncode(value.ToString().AssertNotNull());
-                url = url.Replace("{" + romProperty.Name + "}",
+                url = url.Replace("{" + routeProperty.Name + "}",
                     urlEncoded,
                     StringComparison.OrdinalIgnoreCase);
-                url = url.Replace("{" + romProperty.Name + ":guid}",
+                url = url.Replace("{" + routeProperty.Name + ":guid}",
                     urlEncoded,
                     StringComparison.OrdinalIgnoreCase);
             }
