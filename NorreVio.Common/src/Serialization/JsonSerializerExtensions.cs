@@ -21,8 +21,8 @@ public static class JsonSerializerExtensions
 
     public static T FromJson<T>(this JsonSerializer serializer, string json)
     {
-        using var cc = new JsonTextReader(new StringReader(json));
-        return (T)(serializer.Deserialize(cc, typeof(T)) ??
+        using var jsonReader = new JsonTextReader(new StringReader(json));
+        return (T)(serializer.Deserialize(jsonReader, typeof(T)) ??
                    throw new InvalidOperationException("Deserialization returned unexpected null response"));
     }
 
