@@ -9,8 +9,6 @@ public abstract class ConfiguredJsonSerializer : JsonSerializer
 
     protected ConfiguredJsonSerializer()
     {
-        var settings = Settings;
-
-        this.ApplySettings(settings);
+        this.ApplySettings(Settings);
     }
 }
