@@ -12,8 +12,8 @@ public class BulkUpdateSignaturesForOrganizationCommandV1 :
     ICommand<BulkUpdateSignaturesForOrganizationCommandV1, UpdateSignaturesResponseV1>,
     IRegardingOrganization
 {
-    public new const string RouteTemplate = "api/organizations/{organizationId}/signatures/bulk-update/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/organizations/{organizationId}/signatures/bulk-update/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected BulkUpdateSignaturesForOrganizationCommandV1() { } // serialization only
 

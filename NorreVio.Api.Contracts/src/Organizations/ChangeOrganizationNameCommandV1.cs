@@ -11,8 +11,8 @@ public class ChangeOrganizationNameCommandV1 :
     ICommand<ChangeOrganizationNameCommandV1, ChangeOrganizationNameResponseV1>,
     IRegardingOrganization
 {
-    public new const string RouteTemplate = "api/organizations/{organizationId}/change-name/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/organizations/{organizationId}/change-name/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected ChangeOrganizationNameCommandV1() { } // serialization only
 

@@ -10,8 +10,8 @@ namespace NorreVio.Api.Contracts.Organizations;
 public class CreateOrganizationCommandV1 :
     ICommand<CreateOrganizationCommandV1, CreateOrganizationResponseV1>
 {
-    public new const string RouteTemplate = "api/organizations/create/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/organizations/create/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected CreateOrganizationCommandV1() { } // serialization only
 

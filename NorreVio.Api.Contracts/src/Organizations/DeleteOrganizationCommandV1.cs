@@ -11,8 +11,8 @@ public class DeleteOrganizationCommandV1 :
     ICommand<DeleteOrganizationCommandV1, DeleteOrganizationResponseV1>,
     IRegardingOrganization
 {
-    public new const string RouteTemplate = "api/organizations/{organizationId}/delete/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/organizations/{organizationId}/delete/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected DeleteOrganizationCommandV1() { } // serialization only
 

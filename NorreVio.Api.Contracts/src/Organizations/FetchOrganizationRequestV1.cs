@@ -11,8 +11,8 @@ public class FetchOrganizationRequestV1 :
     IRequest<FetchOrganizationRequestV1, FetchOrganizationResponseV1>,
     IRegardingOrganization
 {
-    public new const string RouteTemplate = "api/organizations/{organizationId}/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Get;
+    public const string RouteTemplate = "api/organizations/{organizationId}/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Get;
 
     protected FetchOrganizationRequestV1() { } // serialization only
 

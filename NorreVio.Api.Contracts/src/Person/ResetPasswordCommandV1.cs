@@ -11,8 +11,8 @@ public class ResetPasswordCommandV1 :
     /// <summary>
     /// The route has no parameters, so the person is identified only by the token in the body.
     /// </summary>
-    public new const string RouteTemplate = "api/person/reset-password/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/reset-password/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected ResetPasswordCommandV1() { } // serialization only
 

@@ -8,8 +8,8 @@ namespace NorreVio.Api.Contracts.Person;
 public class SendPasswordResetMessageCommandV1 :
     ICommand<SendPasswordResetMessageCommandV1, SendPasswordResetMessageResponseV1>
 {
-    public new const string RouteTemplate = "api/person/send-password-reset-message/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/send-password-reset-message/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected SendPasswordResetMessageCommandV1() { } // serialization only
 

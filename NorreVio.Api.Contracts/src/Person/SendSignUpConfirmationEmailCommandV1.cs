@@ -10,8 +10,8 @@ namespace NorreVio.Api.Contracts.Person;
 public class SendSignUpConfirmationEmailCommandV1 :
     ICommand<SendSignUpConfirmationEmailCommandV1, SendSignUpConfirmationEmailResponseV1>
 {
-    public new const string RouteTemplate = "api/person/generate-sign-up-link/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/generate-sign-up-link/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected SendSignUpConfirmationEmailCommandV1() { } // serialization only
 

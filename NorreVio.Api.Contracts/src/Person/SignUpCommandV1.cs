@@ -10,8 +10,8 @@ namespace NorreVio.Api.Contracts.Person;
 public class SignUpCommandV1 :
     ICommand<SignUpCommandV1, SignUpResponseV1>
 {
-    public new const string RouteTemplate = "api/person/sign-up/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/sign-up/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected SignUpCommandV1() { } // serialization only
 

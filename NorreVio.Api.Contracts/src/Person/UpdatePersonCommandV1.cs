@@ -11,8 +11,8 @@ public class UpdatePersonCommandV1 :
     ICommand<UpdatePersonCommandV1, UpdatePersonResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/update/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/{personId}/update/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     public UpdatePersonCommandV1() { }
 

@@ -8,8 +8,8 @@ namespace NorreVio.Api.Contracts.Person.ContactPreferences;
 public class UpdateContactPreferencesCommandV1 :
     ICommand<UpdateContactPreferencesCommandV1, UpdateContactPreferencesResponseV1>
 {
-    public new const string RouteTemplate = "api/person/contact-preferences/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/contact-preferences/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected UpdateContactPreferencesCommandV1() { } // serialization only
 

@@ -6,8 +6,8 @@ namespace NorreVio.Api.Contracts.Person.Invitations;
 public class PendingInvitationsRequestV1 :
     IRequest<PendingInvitationsRequestV1, PendingInvitationsResponseV1>
 {
-    public new const string RouteTemplate = "api/person/invitations/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Get;
+    public const string RouteTemplate = "api/person/invitations/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Get;
 
     public PendingInvitationsRequestV1()
     {

@@ -6,8 +6,8 @@ namespace NorreVio.Api.Contracts.Person.Organizations;
 public class MembershipsRequestV1 :
     IRequest<MembershipsRequestV1, MembershipsResponseV1>
 {
-    public new const string RouteTemplate = "api/person/organizations/memberships/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Get;
+    public const string RouteTemplate = "api/person/organizations/memberships/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Get;
 
     public MembershipsRequestV1()
     {

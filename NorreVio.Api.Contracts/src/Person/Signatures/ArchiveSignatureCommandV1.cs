@@ -12,8 +12,8 @@ public class ArchiveSignatureCommandV1 :
     ICommand<ArchiveSignatureCommandV1, ArchiveSignatureResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/archive/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/archive/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected ArchiveSignatureCommandV1() { }
 

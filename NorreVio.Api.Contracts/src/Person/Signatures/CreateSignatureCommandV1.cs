@@ -12,8 +12,8 @@ public class CreateSignatureCommandV1 :
     ICommand<CreateSignatureCommandV1, CreateSignatureResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/signatures/create/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/{personId}/signatures/create/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected CreateSignatureCommandV1() { }
 

@@ -12,8 +12,8 @@ public class DeleteSignatureCommandV1 :
     ICommand<DeleteSignatureCommandV1, DeleteSignatureResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/delete/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/delete/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected DeleteSignatureCommandV1() { }
 

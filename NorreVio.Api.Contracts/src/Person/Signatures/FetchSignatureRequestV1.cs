@@ -12,8 +12,8 @@ public class FetchSignatureRequestV1 :
     IRequest<FetchSignatureRequestV1, FetchSignatureResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Get;
+    public const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Get;
 
     protected FetchSignatureRequestV1() { } // serialization only
 

@@ -9,8 +9,8 @@ public class FetchSignaturesRequestV1 :
     IRequest<FetchSignaturesRequestV1, FetchSignaturesResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/signatures/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Get;
+    public const string RouteTemplate = "api/person/{personId}/signatures/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Get;
 
     protected FetchSignaturesRequestV1() { } // serialization only
 

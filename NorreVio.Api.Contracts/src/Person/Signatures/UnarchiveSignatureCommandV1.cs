@@ -11,8 +11,8 @@ public class UnarchiveSignatureCommandV1 :
     ICommand<UnarchiveSignatureCommandV1, UnarchiveSignatureResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/unarchive/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/unarchive/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected UnarchiveSignatureCommandV1() { }
 

@@ -12,8 +12,8 @@ public class UpdateSignatureCommandV1 :
     ICommand<UpdateSignatureCommandV1, UpdateSignatureResponseV1>,
     IRegardingPerson
 {
-    public new const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/update/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/{personId}/signatures/{signatureId}/update/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     protected UpdateSignatureCommandV1() { }
 

@@ -6,8 +6,8 @@ namespace NorreVio.Api.Contracts.Person.TermsOfService;
 public class AcceptTermsOfServiceCommandV1 :
     ICommand<AcceptTermsOfServiceCommandV1, AcceptTermsOfServiceResponseV1>
 {
-    public new const string RouteTemplate = "api/person/terms-of-service/v1";
-    public new static readonly HttpMethod HttpMethod = HttpMethod.Post;
+    public const string RouteTemplate = "api/person/terms-of-service/v1";
+    public static readonly HttpMethod HttpMethod = HttpMethod.Post;
 
     public AcceptTermsOfServiceCommandV1()
     {
