@@ -10,11 +10,11 @@ namespace NorreVio.App.Client
         /// </summary>
         public static Guid TryGet(this Microsoft.AspNetCore.Components.RouteData routeData, string key)
         {
-            Guid choice = Guid.Empty;
-            object? imageObject = null;
-            if (routeData?.RouteValues.TryGetValue(key, out imageObject) == true)
-                choice = (imageObject as Guid?) ?? Guid.Empty;
-            return choice;
+            Guid result = Guid.Empty;
+            object? value = null;
+            if (routeData?.RouteValues.TryGetValue(key, out value) == true)
+                result = (value as Guid?) ?? Guid.Empty;
+            return result;
         }
     }
 }
