@@ -37,8 +37,8 @@ public abstract class RouteValueTracker(string key) : SafeComponentBase
     private void RefreshValue()
     {
         // A missing key or a non-Guid value yields Guid.Empty.
-        RouteData.RouteValues.TryGetValue(key, out var guidGuidValue);
-        var guid = guidGuidValue as Guid? ?? Guid.Empty;
+        RouteData.RouteValues.TryGetValue(key, out var value);
+        var guid = value as Guid? ?? Guid.Empty;
         ValueProvider.Value = guid;
     }
 }
