@@ -5,7 +5,7 @@ namespace NorreVio.App.Client.CascadingValueProviders;
 /// </summary>
 public class PersonIdRouteValueTracker() : RouteValueTracker("personId")
 {
-    [Inject] protected PersonIdProvider PersonProvider { get; set; }
+    [Inject] protected PersonIdProvider PersonIdProvider { get; set; }
 
-    protected override ValueProvider<Guid> ValueProvider => PersonProvider;
+    protected override ValueProvider<Guid> ValueProvider => PersonIdProvider;
 }
