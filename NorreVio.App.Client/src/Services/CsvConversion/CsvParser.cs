@@ -69,7 +69,6 @@ public class CsvParser
 
     public static IEnumerable<IEnumerable<string>> FromCsv(string input)
     {
-        var data = _csv.Parse(input);
-        return data;
+        return _csv.Parse(input);
     }
 }
