@@ -40,7 +40,7 @@ public class FallbackCsvConverter : ICsvConverter
     {
         // nonPublic allows types whose parameterless constructor is not public. The type must
         // still have a parameterless constructor.
-        var obj = Activator.CreateInstance(type, nonPublic: true)!;
+        var instance = Activator.CreateInstance(type, nonPublic: true)!;
         for (var i = 0; i < keys.Length; i++)
         {
             var key = keys[i];
@@ -55,7 +55,7 @@ public class FallbackCsvConverter : ICsvConverter
                 try
                 {
                     var converted = Convert.ChangeType(value, p.PropertyType);
-                    p.SetValue(obj, converted);
+                    p.SetValue(instance, converted);
                 }
                 catch
                 {
@@ -64,6 +64,6 @@ public class FallbackCsvConverter : ICsvConverter
             }
         }
 
-        return obj;
+        return instance;
     }
 }
