@@ -48,14 +48,14 @@ public class FallbackCsvConverter : ICsvConverter
             var value = values.ElementAtOrDefault(i);
 
             // IgnoreCase lets a header such as "name" still bind to a property named Name.
-            var p = type.GetProperty(key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-            if (p != null && p.CanWrite)
+            var property = type.GetProperty(key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            if (property != null && property.CanWrite)
             {
                 // Basic conversion for string/int/double
                 try
                 {
-                    var converted = Convert.ChangeType(value, p.PropertyType);
-                    p.SetValue(instance, converted);
+                    var converted = Convert.ChangeType(value, property.PropertyType);
+                    property.SetValue(instance, converted);
                 }
                 catch
                 {
