@@ -65,15 +65,15 @@ public class SignatureStateStore :
     {
         await Task.CompletedTask;
 
-        if (!_signatures.TryRemove(e.SignatureId, out var data))
+        if (!_signatures.TryRemove(e.SignatureId, out var signature))
         {
             return;
         }
 
         // A deletion raises SignatureChanged and then SignatureDeparted, the same order used when
         // a refresh drops a signature.
-        SignatureChanged?.Invoke(data);
-        SignatureDeparted?.Invoke(data);
+        SignatureChanged?.Invoke(signature);
+        SignatureDeparted?.Invoke(signature);
 
         RaiseStateHasChanged();
     }
