@@ -40,7 +40,7 @@ public class FallbackCsvConverter : ICsvConverter
     {
         // nonPublic allows types whose parameterless constructor is not public. The type must
         // still have a parameterless constructor.
-        var obj = Activator.CreateInstance(type, nonPublic: true)!;
+        var instance = Activator.CreateInstance(type, nonPublic: true)!;
         for (var i = 0; i < keys.Length; i++)
         {
             var key = keys[i];
@@ -48,14 +48,14 @@ public class FallbackCsvConverter : ICsvConverter
             var value = values.ElementAtOrDefault(i);
 
             // IgnoreCase lets a header such as "name" still bind to a property named Name.
-            var p = type.GetProperty(key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-            if (p != null && p.CanWrite)
+            var property = type.GetProperty(key, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            if (property != null && property.CanWrite)
             {
                 // Basic conversion for string/int/double
                 try
                 {
-                    var converted = Convert.ChangeType(value, p.PropertyType);
-                    p.SetValue(obj, converted);
+                    var converted = Convert.ChangeType(value, property.PropertyType);
+                    property.SetValue(instance, converted);
                 }
                 catch
                 {
@@ -64,6 +64,6 @@ public class FallbackCsvConverter : ICsvConverter
             }
         }
 
-        return obj;
+        return instance;
     }
 }
