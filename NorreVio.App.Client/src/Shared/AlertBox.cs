@@ -39,11 +39,11 @@ public class AlertBox : SafeComponentBase
             () => this.AlertCollection.StateHasChanged -= StateHasChanged);
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "id", "norrevio-alert-box");
-        __builder.AddAttribute(2, "class", IsVisible ? "d-block" : null);
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "id", "norrevio-alert-box");
+        builder.AddAttribute(2, "class", IsVisible ? "d-block" : null);
         {
             foreach (var alert in AlertCollection.Alerts)
             {
@@ -65,30 +65,30 @@ public class AlertBox : SafeComponentBase
                     _ => "bi bi-exclamation-octagon"
                 };
 
-                __builder.OpenElement(3, "div");
-                __builder.AddAttribute(4, "class", $"alert {alertCss} alert-dismissible fade show mx-5");
-                __builder.AddAttribute(5, "role", "alert");
+                builder.OpenElement(3, "div");
+                builder.AddAttribute(4, "class", $"alert {alertCss} alert-dismissible fade show mx-5");
+                builder.AddAttribute(5, "role", "alert");
                 // Keying by sequence number lets the renderer match banners across renders, so
                 // dismissing one does not reuse another banner's element and its fade state.
-                __builder.SetKey($"alert-{alert.SequenceNumber}");
-                __builder.OpenElement(6, "i");
-                __builder.AddAttribute(7, "class", iconCss);
-                __builder.CloseElement();
-                __builder.AddContent(8, " ");
-                __builder.AddContent(9, alert.Message);
-                __builder.AddMarkupContent(10, "\n\n            ");
-                __builder.OpenElement(11, "button");
-                __builder.AddAttribute(12, "type", "button");
-                __builder.AddAttribute(13, "class", "btn-close");
-                __builder.AddAttribute(14, "aria-label", "Close");
+                builder.SetKey($"alert-{alert.SequenceNumber}");
+                builder.OpenElement(6, "i");
+                builder.AddAttribute(7, "class", iconCss);
+                builder.CloseElement();
+                builder.AddContent(8, " ");
+                builder.AddContent(9, alert.Message);
+                builder.AddMarkupContent(10, "\n\n            ");
+                builder.OpenElement(11, "button");
+                builder.AddAttribute(12, "type", "button");
+                builder.AddAttribute(13, "class", "btn-close");
+                builder.AddAttribute(14, "aria-label", "Close");
                 // The lambda captures this iteration's alert, so each close button dismisses its
                 // own sequence number.
-                __builder.AddAttribute<MouseEventArgs>(15, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Close(alert.SequenceNumber)));
-                __builder.CloseElement();
-                __builder.CloseElement();
+                builder.AddAttribute<MouseEventArgs>(15, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Close(alert.SequenceNumber)));
+                builder.CloseElement();
+                builder.CloseElement();
                 
             }
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -74,14 +74,14 @@ public class BusyButton : SafeComponentBase
         });
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "button");
-        __builder.AddMultipleAttributes(1, RuntimeHelpers.TypeCheck<IEnumerable<KeyValuePair<string, object>>>((IEnumerable<KeyValuePair<string, object>>)AllOtherAttributes));
+        builder.OpenElement(0, "button");
+        builder.AddMultipleAttributes(1, RuntimeHelpers.TypeCheck<IEnumerable<KeyValuePair<string, object>>>((IEnumerable<KeyValuePair<string, object>>)AllOtherAttributes));
         // Added after the forwarded attributes so this value overrides any disabled attribute
         // passed in by the caller.
-        __builder.AddAttribute(2, "disabled", IsDisabled);
-        __builder.AddContent(3, ActualContent);
-        __builder.CloseElement();
+        builder.AddAttribute(2, "disabled", IsDisabled);
+        builder.AddContent(3, ActualContent);
+        builder.CloseElement();
     }
 }

@@ -34,34 +34,34 @@ public class FormField : SafeComponentBase
     /// </summary>
     public string HelpId => Id + "-help";
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "form-field mb-3");
-        __builder.OpenElement(2, "label");
-        __builder.AddAttribute(3, "for", Id);
-        __builder.AddAttribute(4, "class", "form-label");
-        __builder.AddContent(5, Label);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(6, "\n    ");
-        __builder.AddContent(7, ChildContent);
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "form-field mb-3");
+        builder.OpenElement(2, "label");
+        builder.AddAttribute(3, "for", Id);
+        builder.AddAttribute(4, "class", "form-label");
+        builder.AddContent(5, Label);
+        builder.CloseElement();
+        builder.AddMarkupContent(6, "\n    ");
+        builder.AddContent(7, ChildContent);
         // Null skips the help block, but an empty string still renders an empty one.
         if (HelpText != null)
         {
-            __builder.OpenElement(8, "div");
-            __builder.AddAttribute(9, "id", HelpId);
-            __builder.AddAttribute(10, "class", "form-text");
-            __builder.AddContent(11, HelpText);
-            __builder.CloseElement();
+            builder.OpenElement(8, "div");
+            builder.AddAttribute(9, "id", HelpId);
+            builder.AddAttribute(10, "class", "form-text");
+            builder.AddContent(11, HelpText);
+            builder.CloseElement();
         }
         // Requires an enclosing EditForm or cascaded EditContext when set, since ValidationMessage
         // reads its messages from that context.
         if (ValidationFor != null)
         {
-            __builder.OpenComponent<ValidationMessage<object>>(12);
-            __builder.AddAttribute(13, "For", ValidationFor);
-            __builder.CloseComponent();
+            builder.OpenComponent<ValidationMessage<object>>(12);
+            builder.AddAttribute(13, "For", ValidationFor);
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 }

@@ -13,14 +13,14 @@ public class GettingStarted : SafeComponentBase
     [Parameter, Required]
     public RenderFragment ChildContent { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
+        builder.OpenElement(0, "div");
         // clearfix keeps the banner tall enough to contain the floated image when the content is
         // shorter.
-        __builder.AddAttribute(1, "class", "getting-started clearfix mb-3");
-        __builder.AddMarkupContent(2, "<div class=\"suggestion-byline float-start mb-2 mb-md-3 me-3 me-md-5\"><img class=\"img img-fluid\" src=\"/assets/images/monsters/isla.svg\" alt=\"Isla Monster\"><br>\n        Isla Monster is here to help!\n    </div>\n\n    ");
-        __builder.AddContent(3, ChildContent);
-        __builder.CloseElement();
+        builder.AddAttribute(1, "class", "getting-started clearfix mb-3");
+        builder.AddMarkupContent(2, "<div class=\"suggestion-byline float-start mb-2 mb-md-3 me-3 me-md-5\"><img class=\"img img-fluid\" src=\"/assets/images/monsters/isla.svg\" alt=\"Isla Monster\"><br>\n        Isla Monster is here to help!\n    </div>\n\n    ");
+        builder.AddContent(3, ChildContent);
+        builder.CloseElement();
     }
 }

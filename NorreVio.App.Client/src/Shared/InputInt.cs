@@ -13,15 +13,15 @@ public class InputInt : InputNumber<int>
     private string? _stringValue;
     private int _value;
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "input");
-        __builder.AddMultipleAttributes(1, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, object>>>(AdditionalAttributes));
-        __builder.AddAttribute(2, "type", "number");
-        __builder.AddAttribute(3, "value", _stringValue);
-        __builder.AddAttribute(4, "oninput", EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.ChangeEventArgs>(this, OnInput));
-        __builder.AddAttribute(5, "onblur", EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnBlur));
-        __builder.CloseElement();
+        builder.OpenElement(0, "input");
+        builder.AddMultipleAttributes(1, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, object>>>(AdditionalAttributes));
+        builder.AddAttribute(2, "type", "number");
+        builder.AddAttribute(3, "value", _stringValue);
+        builder.AddAttribute(4, "oninput", EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.ChangeEventArgs>(this, OnInput));
+        builder.AddAttribute(5, "onblur", EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, OnBlur));
+        builder.CloseElement();
     }
 
     protected override void OnParametersSet()

@@ -30,7 +30,7 @@ public class OrganizationTermsOfServiceGate : SafeComponentBase
     /// <summary>
     /// Renders nothing. The component exists only for its redirect side effect.
     /// </summary>
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
     }
 

@@ -17,7 +17,7 @@ public class RedirectToSignIn : SafeComponentBase
     /// <summary>
     /// Renders nothing. The component only redirects.
     /// </summary>
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
     }
 
