@@ -83,7 +83,7 @@ public class AlertBox : SafeComponentBase
                 builder.AddAttribute(14, "aria-label", "Close");
                 // The lambda captures this iteration's alert, so each close button dismisses its
                 // own sequence number.
-                builder.AddAttribute<MouseEventArgs>(15, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Close(alert.SequenceNumber)));
+                builder.AddAttribute(15, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Close(alert.SequenceNumber)));
                 builder.CloseElement();
                 builder.CloseElement();
                 

@@ -82,7 +82,7 @@ public class Footer : SafeComponentBase
         builder.AddAttribute(33, "href", "#");
         // Calls the page script function reopenCookieConsent; the function must exist on the host
         // page or the click throws a JS interop error.
-        builder.AddAttribute<MouseEventArgs>(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ReopenCookieConsent)));
+        builder.AddAttribute(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ReopenCookieConsent));
         // Stops the "#" href from navigating or scrolling so the click only reopens the consent
         // dialog.
         builder.AddEventPreventDefaultAttribute(35, "onclick", true);
