@@ -185,7 +185,7 @@ public class TemplateSelector : SafeComponentBase
     /// Previews depend on the dummy field values, so the component re-renders whenever those values
     /// change.
     /// </summary>
-    private void OnDummySignatureFieldsChanged(DummySignatureFields obj)
+    private void OnDummySignatureFieldsChanged(DummySignatureFields fields)
     {
         StateHasChanged();
     }
