@@ -46,7 +46,7 @@ public partial class SignaturePreview : SafeComponentBase
 
   // Starting value before the iframe’s content height is measured;
   // OnFrameLoaded replaces it with the real number.
-  private int _templateHeight = 100;
+  private int _templateHeight = InitialTemplateHeight;
   private int TemplateHeight => _templateHeight;
 
   // Once the iframe has loaded, read its content height back via JS and
