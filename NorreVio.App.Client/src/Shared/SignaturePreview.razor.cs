@@ -42,7 +42,7 @@ public partial class SignaturePreview : SafeComponentBase
 
   // Signatures are rendered at a fixed 576px width; ScaleFactor shrinks the
   // visual on narrower screens (or when <see cref="Scale"/> is set explicitly).
-  private static int TemplateWidth => 576;
+  private static int TemplateWidth => TemplateDto.RenderWidth;
 
   // Starting value before the iframe’s content height is measured;
   // OnFrameLoaded replaces it with the real number.
