@@ -67,11 +67,11 @@ public class BusyButton : SafeComponentBase
         // fragment in markup in the html.
         // ...its a passthrough... we're adding the busy text.
 
-        return (RenderFragment)(builder =>
+        return builder =>
         {
             builder.AddMarkupContent(1, "<span class=\"spinner-grow spinner-grow-sm\" role=\"status\" aria-hidden=\"true\"></span> ");
             builder.AddContent(2, this.Busy.Text);
-        });
+        };
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
