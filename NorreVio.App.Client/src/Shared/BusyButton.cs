@@ -67,21 +67,21 @@ public class BusyButton : SafeComponentBase
         // fragment in markup in the html.
         // ...its a passthrough... we're adding the busy text.
 
-        return (RenderFragment)(builder =>
+        return builder =>
         {
             builder.AddMarkupContent(1, "<span class=\"spinner-grow spinner-grow-sm\" role=\"status\" aria-hidden=\"true\"></span> ");
             builder.AddContent(2, this.Busy.Text);
-        });
+        };
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "button");
-        __builder.AddMultipleAttributes(1, RuntimeHelpers.TypeCheck<IEnumerable<KeyValuePair<string, object>>>((IEnumerable<KeyValuePair<string, object>>)AllOtherAttributes));
+        builder.OpenElement(0, "button");
+        builder.AddMultipleAttributes(1, RuntimeHelpers.TypeCheck<IEnumerable<KeyValuePair<string, object>>>((IEnumerable<KeyValuePair<string, object>>)AllOtherAttributes));
         // Added after the forwarded attributes so this value overrides any disabled attribute
         // passed in by the caller.
-        __builder.AddAttribute(2, "disabled", IsDisabled);
-        __builder.AddContent(3, ActualContent);
-        __builder.CloseElement();
+        builder.AddAttribute(2, "disabled", IsDisabled);
+        builder.AddContent(3, ActualContent);
+        builder.CloseElement();
     }
 }

@@ -42,11 +42,11 @@ public partial class SignaturePreview : SafeComponentBase
 
   // Signatures are rendered at a fixed 576px width; ScaleFactor shrinks the
   // visual on narrower screens (or when <see cref="Scale"/> is set explicitly).
-  private static int TemplateWidth => 576;
+  private static int TemplateWidth => TemplateDto.RenderWidth;
 
   // Starting value before the iframe’s content height is measured;
   // OnFrameLoaded replaces it with the real number.
-  private int _templateHeight = 100;
+  private int _templateHeight = InitialTemplateHeight;
   private int TemplateHeight => _templateHeight;
 
   // Once the iframe has loaded, read its content height back via JS and
