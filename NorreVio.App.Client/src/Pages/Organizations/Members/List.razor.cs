@@ -201,10 +201,10 @@ public partial class List : SafeComponentBase
     /// matches "Lee Ann" as well.
     /// </summary>
     private bool MatchesSearchTokens(
-        OrganizationMemberViewModel organizationMemberDto,
+        OrganizationMemberViewModel member,
         string[] searchTokens)
     {
-        var searchRepresentation = organizationMemberDto.GivenName + " " + organizationMemberDto.FamilyName;
+        var searchRepresentation = member.GivenName + " " + member.FamilyName;
 
         return searchTokens.All(t => searchRepresentation.Contains(t, StringComparison.OrdinalIgnoreCase));
     }
