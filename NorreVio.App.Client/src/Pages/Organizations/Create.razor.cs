@@ -65,13 +65,11 @@ public class Create : ComponentWithModel<OrganizationCreateModel>
 
         try
         {
-            CancellationToken cancellationToken = CancellationToken.None;
-
             // The default template travels separately from the DTO, taken from the model field
             // that the dropdown binds to.
             var command = new CreateOrganizationCommandV1(_organizationCreateDto, Model.DefaultTemplateId);
             
-            CreateOrganizationResponseV1 response = await ApiClient.Do(command, cancellationToken);
+            CreateOrganizationResponseV1 response = await ApiClient.Do(command, CancellationToken.None);
             
             // This goes to the member list in BulkAdd mode for the id the server returned, so the
             // creator can add members straight away.

@@ -93,11 +93,10 @@ public partial class Edit : SafeComponentBase
     {
         using var _ = Busy.Start("Updating organization...");
 
-        var ct = default(System.Threading.CancellationToken);
         var command = new UpdateOrganizationCommandV1(_editableClone);
         // Unlike delete, exceptions here are not caught; a failed update propagates and skips the
         // navigation.
-        await ApiClient.Do<UpdateOrganizationCommandV1, UpdateOrganizationResponseV1>(command, ct);
+        await ApiClient.Do<UpdateOrganizationCommandV1, UpdateOrganizationResponseV1>(command, default);
 
         // Navigation happens only after the update call completes.
         NavigationManager.NavigateTo(new ListRoute(OrganizationId, ListRoute.ViewModes.Tile).RelativeUri.ToString());
