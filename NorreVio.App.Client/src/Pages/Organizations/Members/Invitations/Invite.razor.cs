@@ -29,10 +29,10 @@ public partial class Invite : SafeComponentBase
 
         try
         {
-            var createCommand = new InviteMemberCommandV1( OrganizationId, EditModel.EmailAddress, EditModel.Role );
+            var command = new InviteMemberCommandV1( OrganizationId, EditModel.EmailAddress, EditModel.Role );
 
             // The result is discarded. Success here only means the call did not throw.
-            await ApiClient.Do( createCommand );
+            await ApiClient.Do( command );
 
             // The alert and the navigation run only if the call did not throw.
             AlertCollection.Notify( Severity.Information, "Invitation sent to " + EditModel.EmailAddress );
