@@ -154,7 +154,7 @@ public partial class List : SafeComponentBase
         InvokeAsync(StateHasChanged);
     }
 
-    private void OnPersonChanged(PersonReadDto obj)
+    private void OnPersonChanged(PersonReadDto person)
     {
         InvokeAsync(StateHasChanged);
     }
