@@ -181,12 +181,12 @@ public partial class SignatureEditor : SafeComponentBase
                 nameof(MoveSignatureToOrganizationConfirmationModal.DefaultTemplateIsAvailable),
                 defaultTemplate is not null && TemplatesStateStore.IsAvailable(defaultTemplate.Id));
 
-            var modalRef = await Modal.Show<MoveSignatureToOrganizationConfirmationModal>(
+            var modalResult = await Modal.Show<MoveSignatureToOrganizationConfirmationModal>(
                     "Move this signature to an organisation?",
                     modalParameters)
                 .Result;
 
-            if (modalRef.Cancelled)
+            if (modalResult.Cancelled)
             {
                 // Assigning a new key makes Blazor rebuild the select, so it shows the address
                 // still held in EditModel instead of the option the user picked before cancelling.
