@@ -69,7 +69,7 @@ public class EmailAddress : SafeComponentBase
         try
         {
             // The returned result is discarded. The displayed state comes from the store.
-            var __ = await ApiClient.Do(
+            await ApiClient.Do(
                 new ConvertEmailAddressToIndividualMailboxCommandV1(EmailAddressId),
                 CancellationToken.None
             );
@@ -87,7 +87,7 @@ public class EmailAddress : SafeComponentBase
 
         try
         {
-            var __ = await ApiClient.Do(
+            await ApiClient.Do(
                 new ConvertEmailAddressToSharedMailboxCommandV1(EmailAddressId),
                 CancellationToken.None
             );
