@@ -8,6 +8,7 @@ using NorreVio.App.Client.Infrastructure.State;
 using NorreVio.App.Client.Services;
 using NorreVio.App.Client.Shared;
 using NorreVio.Api.Contracts.Person.Signatures;
+using NorreVio.Api.Contracts.Templates;
 using NorreVio.Common.SignatureHtmlGeneration;
 using NorreVio.Common.ExtensionMethods;
 using NorreVio.Common.SignatureFields;
@@ -259,7 +260,7 @@ namespace NorreVio.App.Client.Pages.Templates
             builder.OpenElement(51, "p");
             builder.AddAttribute(52, "class", "form-text");
             builder.AddContent(53, "Templates are rendered ");
-            builder.AddContent(54, 576);
+            builder.AddContent(54, TemplateDto.RenderWidth);
             builder.AddContent(55, " pixels wide and as tall as their content.");
             builder.CloseElement();
             builder.CloseElement();
