@@ -87,7 +87,7 @@ public class Setup : SafeComponentBase
         builder.CloseElement();
 
         // The data-clipboard attributes point at #snippet, so the copy takes the rendered preview
-        // element; renaming that id on line 158 breaks copying.
+        // element; renaming that id breaks copying.
         builder.AddMarkupContent(16, "<div class=\"row\"><div class=\"col-md-12\"><div class=\"d-flex justify-content-center\"><button type=\"button\" class=\"btn btn-primary m-3\" data-clipboard-action=\"copy\" data-clipboard-target=\"#snippet\">Copy to clipboard</button></div></div></div>");
 
         builder.OpenElement(17, "div");
