@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using NorreVio.Api.Contracts.Validation;
 using System;
@@ -77,7 +76,7 @@ public class BusyButton : SafeComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "button");
-        builder.AddMultipleAttributes(1, RuntimeHelpers.TypeCheck<IEnumerable<KeyValuePair<string, object>>>((IEnumerable<KeyValuePair<string, object>>)AllOtherAttributes));
+        builder.AddMultipleAttributes(1, AllOtherAttributes);
         // Added after the forwarded attributes so this value overrides any disabled attribute
         // passed in by the caller.
         builder.AddAttribute(2, "disabled", IsDisabled);
