@@ -20,7 +20,7 @@ namespace NorreVio.App.Client.Shared;
 /// </summary>
 public class Footer : SafeComponentBase
 {
-    // Per-session, non-sensitive support ticket identifier used for traceability (#548).
+    // Per-session, non-sensitive support ticket identifier used for traceability.
     // Not tied to any user, email, or persistent identifier.
     private static readonly string SupportSubject =
         "NorreVio support (Ticket " + Guid.NewGuid().ToString().Split('-')[0] + ")";
