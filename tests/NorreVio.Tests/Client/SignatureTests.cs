@@ -88,6 +88,27 @@ public class SignatureTests
     }
 
     [Fact]
+    public async Task Creating_prefills_the_form_when_the_stock_templates_arrive_after_the_person()
+    {
+        await using var client = new ClientHarness();
+        await Start(client);
+        client.Api.On<CreateSignatureCommandV1>(c => new CreateSignatureResponseV1(Guid.NewGuid()));
+        var page = client.Render<Create>(p => p.Add(x => x.PersonId, client.Person.PersonId));
+        await Settled(page);
+        var classic = client.Stock("Classic");
+        await client.Publish(new StockTemplateChangedEventV1(classic));
+
+        page.WaitForAssertion(() => Assert.Contains("<b>Susan Chandler</b>", page.Find("iframe").GetAttribute("srcdoc")));
+        await Settled(page);
+        page.WaitForAssertion(() => page.Find("#name").Change("Work Mail"));
+        page.WaitForAssertion(() => page.Find("#description").Change("For work"));
+        page.WaitForAssertion(() => page.Find("form").Submit());
+
+        page.WaitForState(() => client.Api.SentOf<CreateSignatureCommandV1>().Any());
+        Assert.Equal(classic.Id, client.Api.SentOf<CreateSignatureCommandV1>().Single().Signature.TemplateId);
+    }
+
+    [Fact]
     public async Task Editing_saves_another_template_and_changed_fields_then_returns_where_it_was_opened_from()
     {
         await using var client = new ClientHarness();

@@ -53,6 +53,10 @@ namespace NorreVio.App.Client.Pages.Signatures
                 () => PersonProvider.ValueChanged += OnPersonChanged,
                 () => PersonProvider.ValueChanged -= OnPersonChanged
             );
+            DoNowThen.UndoOnDispose(
+                () => TemplatesStateStore.StateHasChanged += OnTemplatesChanged,
+                () => TemplatesStateStore.StateHasChanged -= OnTemplatesChanged
+            );
         }
 
         /// <summary>
@@ -67,6 +71,11 @@ namespace NorreVio.App.Client.Pages.Signatures
                 StateHasChanged();
         }
 
+        /// <summary>
+        /// Stock templates that arrive after the person prefill the form then, as the person does.
+        /// </summary>
+        private void OnTemplatesChanged() => InvokeAsync(() => OnPersonChanged(Person));
+
         protected override void OnParametersSet()
         {
             base.OnParametersSet();
@@ -78,12 +87,15 @@ namespace NorreVio.App.Client.Pages.Signatures
             // First throws when the person has no email addresses; the signature is always tied to
             // the first one.
             var emailAddress = Person.EmailAddresses.First();
+            // Uses the person's first template, falling back to the first stock template; with
+            // neither loaded yet the form waits, and OnTemplatesChanged prefills it when they arrive.
+            var templateId = TemplatesStateStore.ForPerson(PersonId)?.FirstOrDefault()?.Id ?? TemplatesStateStore.StockTemplates.FirstOrDefault()?.Id;
+            if (templateId is null)
+                return;
 
             _editModel.PersonId = Person.PersonId;
             _editModel.EmailAddressId = emailAddress.Id;
-            // Uses the person's first template, falling back to the first stock template; First
-            // throws if there are no stock templates either.
-            _editModel.TemplateId = TemplatesStateStore.ForPerson(PersonId)?.FirstOrDefault()?.Id ?? TemplatesStateStore.StockTemplates.First().Id;
+            _editModel.TemplateId = templateId.Value;
             _editModel.Id = Guid.NewGuid();
             // A throwaway unique slug; it is replaced from the name on submit.
             _editModel.Slug = Guid.NewGuid().ToString();
