@@ -1,6 +1,7 @@
 // Stand-in for the Serilog.Sinks.BrowserConsole package, which no registry here serves: only the
-// members NorreVio's client calls. Writes each event as a line of text to Console, which Blazor
-// WebAssembly forwards to the browser's console (Console.Error for errors).
+// members NorreVio's client calls. Writes each event, errors included, as a line of text to
+// Console.Out, which Blazor WebAssembly forwards to the browser's console; what goes to
+// Console.Error it takes for a crash and shows its error bar.
 using Serilog.Configuration;
 using Serilog.Core;
 using Serilog.Events;
@@ -24,11 +25,6 @@ internal sealed class BrowserConsoleSink : ILogEventSink
     {
         var writer = new StringWriter();
         _formatter.Format(logEvent, writer);
-        var text = writer.ToString().TrimEnd();
-
-        if (logEvent.Level >= LogEventLevel.Error)
-            Console.Error.WriteLine(text);
-        else
-            Console.Out.WriteLine(text);
+        Console.Out.WriteLine(writer.ToString().TrimEnd());
     }
 }
